@@ -1,0 +1,20 @@
+using CybeZa.Core;
+using CybeZa.Common;
+
+namespace CybeZa.DynamicLoading
+{
+    public class Algorithm911717 : OnlineAlgorithm, IParameterable
+    {
+        #region IParameterable Members
+
+        /// <summary>
+        /// Empty body: this algorithm takes no input parameters.
+        /// </summary>
+        public void InputParameter()
+        {
+
+
+        }
+        #endregion
+    }
+}
