@@ -5,6 +5,11 @@ namespace CybeZa.DynamicLoading
 {
     public class Algorithm911717 : OnlineAlgorithm, IParameterable
     {
+        public Algorithm911717(IParameterable caller, System.Collections.Hashtable parameters)
+            : base(caller, parameters)
+        {
+        }
+
         #region IParameterable Members
 
         /// <summary>

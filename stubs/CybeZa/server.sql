@@ -1,0 +1,126 @@
+-- Stand-in for the warehouse server (a server that the terminal client talks to): the plainest
+-- tables and seed rows the jobs read, and one function for each stored procedure or named
+-- statement the code calls. A procedure records its work and gives its result code and message
+-- as out parameters. Loaded by Connector when the database does not exist yet.
+DROP SCHEMA IF EXISTS public CASCADE;
+CREATE SCHEMA public;
+
+-- Common tables ------------------------------------------------------------------------------
+CREATE TABLE warehouses (warehouse_id int PRIMARY KEY, name text NOT NULL);
+CREATE TABLE users (user_id int PRIMARY KEY, name text NOT NULL, warehouse_id int REFERENCES warehouses);
+CREATE TABLE storage_places (
+    storage_place_id int PRIMARY KEY, warehouse_id int REFERENCES warehouses, barcode text UNIQUE NOT NULL,
+    name text NOT NULL, cells int NOT NULL DEFAULT 0, cells_used int NOT NULL DEFAULT 0,
+    cells_open int NOT NULL DEFAULT 0, cells_busy int NOT NULL DEFAULT 0);
+CREATE TABLE containers (
+    container_id int PRIMARY KEY, warehouse_id int REFERENCES warehouses, code text UNIQUE NOT NULL,
+    name text NOT NULL, container_type_id int NOT NULL, storage_place_id int REFERENCES storage_places);
+CREATE TABLE goods (goods_id int PRIMARY KEY, name text NOT NULL);
+-- What lies where: a row per goods in a container (or loose in a place when container_id is null).
+CREATE TABLE stock (
+    storage_place_id int REFERENCES storage_places, container_id int REFERENCES containers,
+    goods_id int REFERENCES goods, quantity numeric NOT NULL);
+-- Documents of every kind; dstate is the state, dconcept the kind.
+CREATE TABLE doc (
+    did int PRIMARY KEY, dcode text NOT NULL, dstate int NOT NULL, dconcept int NOT NULL, did4 int,
+    warehouse_id int REFERENCES warehouses DEFAULT 1);
+-- What was done to documents: one row a procedure call that did its work.
+CREATE TABLE doc_events (
+    id serial PRIMARY KEY, did int, procedure text NOT NULL, user_id int, at timestamp NOT NULL DEFAULT now());
+
+INSERT INTO warehouses VALUES (1, 'Основной склад'), (2, 'Второй склад');
+INSERT INTO users VALUES (1, 'Кладовщик', 1), (2, 'Приемщик', 2);
+INSERT INTO storage_places VALUES
+    (101, 1, 'A-01', 'Стеллаж A-01', 12, 5, 6, 1),
+    (102, 1, 'A-02', 'Стеллаж A-02', 8, 8, 0, 0),
+    (103, 1, 'B-01', 'Зона приемки B-01', 4, 0, 4, 0),
+    (201, 2, 'C-01', 'Стеллаж C-01', 6, 2, 4, 0);
+INSERT INTO goods VALUES (1, 'Мука пшеничная 50 кг'), (2, 'Сахар 50 кг'), (3, 'Соль 25 кг');
+INSERT INTO containers VALUES
+    (501, 1, 'P-0001', 'Паллета P-0001', 1, 101),
+    (502, 1, 'P-0002', 'Паллета P-0002', 1, 102),
+    (503, 1, 'K-0001', 'Короб K-0001', 2, 101),
+    (504, 2, 'P-0003', 'Паллета P-0003', 1, 201);
+INSERT INTO stock VALUES (101, 501, 1, 20), (101, 501, 2, 5), (102, 502, 3, 40), (101, 503, 2, 12), (101, NULL, 3, 3), (201, 504, 1, 7);
+INSERT INTO doc VALUES
+    (6001, 'ИНВ-6001', 20002, 6802, 1, 1),
+    (6002, 'ИНВ-6002', 20002, 6802, 2, 1),
+    (6003, 'ИНВ-6003', 20002, 6802, NULL, 1),
+    (6004, 'ИНВ-6004', 20001, 6802, 3, 1);
+
+-- Terminal forms: the statements of the selection forms --------------------------------------
+-- "-1220161363" is the terminal's key of the warehouse (a hidden string); null: every warehouse.
+CREATE FUNCTION "SelStoragePlaceForm_List"("-1220161363" int DEFAULT NULL)
+RETURNS TABLE ("StoragePlaceValue" text, name text) AS $$
+    SELECT barcode, name FROM storage_places WHERE $1 IS NULL OR warehouse_id = $1 ORDER BY barcode
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "SelStoragePlaceForm_Validate"(control_value text, "-1220161363" int DEFAULT NULL)
+RETURNS TABLE ("StoragePlaceId" int, name text) AS $$
+    SELECT storage_place_id, name FROM storage_places WHERE barcode = $1 AND ($2 IS NULL OR warehouse_id = $2)
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "StoragePlace_Info"("StoragePlaceValue" text)
+RETURNS TABLE ("StoragePlaceId" int, "StoragePlaceName" text, "CountPlace" int, "CountPlaceUsed" int, "CountPlaceOpen" int, "CountPlaceBusy" int) AS $$
+    SELECT storage_place_id, name, cells, cells_used, cells_open, cells_busy FROM storage_places WHERE barcode = $1
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "StoragePlace_Goods"("StoragePlaceId" int)
+RETURNS TABLE (name text, quantity numeric) AS $$
+    SELECT g.name, sum(s.quantity) FROM stock s JOIN goods g USING (goods_id)
+    WHERE s.storage_place_id = $1 GROUP BY g.name ORDER BY g.name
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "SelContainerForm_List"()
+RETURNS TABLE ("Container" text, name text) AS $$
+    SELECT code, name FROM containers ORDER BY code
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "SelContainerForm_Validate"(control_value text)
+RETURNS TABLE ("ContainerId" int, name text) AS $$
+    SELECT container_id, name FROM containers WHERE code = $1
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "Container_Info"("Container" text)
+RETURNS TABLE ("ContainerId" int, "ContainerName" text, "ContainerType" int) AS $$
+    SELECT container_id, name, container_type_id FROM containers WHERE code = $1
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "Container_Goods"("ContainerId" int)
+RETURNS TABLE (name text, quantity numeric) AS $$
+    SELECT g.name, sum(s.quantity) FROM stock s JOIN goods g USING (goods_id)
+    WHERE s.container_id = $1 GROUP BY g.name ORDER BY g.name
+$$ LANGUAGE sql;
+
+-- FixTaskWorksAlgorithm: the start of work on a document.
+CREATE FUNCTION "FixTaskWorks_DocStartWork"("DocId" int, "UserId" int, OUT result int, OUT message text) AS $$
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM doc WHERE did = "DocId") THEN
+        result := 0; message := 'Документ ' || "DocId" || ' не найден'; RETURN;
+    END IF;
+    INSERT INTO doc_events (did, procedure, user_id) VALUES ("DocId", 'DocStartWork', "UserId");
+    result := 1;
+END $$ LANGUAGE plpgsql;
+
+-- 911703, 911705: inventory lists (kind 6802) before export, before and after import -----------
+CREATE FUNCTION record_doc_event(p_did int, p_user int, p_procedure text, p_done text, OUT result int, OUT message text) AS $$
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM doc WHERE did = p_did AND dconcept = 6802) THEN
+        result := 0; message := 'Инвентаризационный лист ' || coalesce(p_did::text, '') || ' не найден'; RETURN;
+    END IF;
+    INSERT INTO doc_events (did, procedure, user_id) VALUES (p_did, p_procedure, p_user);
+    result := 1;
+    message := 'Инвентаризационный лист ' || (SELECT dcode FROM doc WHERE did = p_did) || ': ' || p_done;
+END $$ LANGUAGE plpgsql;
+
+CREATE FUNCTION "TSD_A_6802_BEFORE_EXPORT"("DocId" int, "UserId" int, OUT result int, OUT message text) AS $$
+    SELECT * FROM record_doc_event($1, $2, 'TSD_A_6802_BEFORE_EXPORT', 'подготовлен к выгрузке на терминал')
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "TSD_A_6802_BEFORE_IMPORT"("DocId" int, "UserId" int, OUT result int, OUT message text) AS $$
+    SELECT * FROM record_doc_event($1, $2, 'TSD_A_6802_BEFORE_IMPORT', 'подготовлен к загрузке с терминала')
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "TSD_A_6802_AFTER_IMPORT"("DocId" int, "UserId" int, OUT result int, OUT message text) AS $$
+    SELECT * FROM record_doc_event($1, $2, 'TSD_A_6802_AFTER_IMPORT', 'загружен с терминала')
+$$ LANGUAGE sql;
