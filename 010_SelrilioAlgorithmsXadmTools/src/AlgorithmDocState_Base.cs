@@ -81,7 +81,7 @@ namespace Selrilio.Algorithms.XadmTools
                     // is reported every 100 rows. Under 90 rows step is 0, no handler is attached,
                     // and progress goes straight from 10 to 100.
                     int step = cnt / 90 * 5;//5% steps
-                    FbRowUpdatedEventHandler updates = null;
+                    EventHandler<FbRowUpdatedEventArgs> updates = null;
                     if (step > 0)
                     {
                         updates = delegate(object sender, FbRowUpdatedEventArgs e)
