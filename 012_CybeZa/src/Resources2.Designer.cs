@@ -4,7 +4,7 @@ using System.Diagnostics;
 ///   A strongly-typed resource class, for looking up localized strings, etc.
 /// </summary>
 [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-internal sealed class Resources2 {
+internal sealed partial class Resources2 {
     private static global::System.Resources.ResourceManager s_resourceMan;
 
     private static global::System.Globalization.CultureInfo s_resourceCulture;

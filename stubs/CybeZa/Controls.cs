@@ -49,6 +49,12 @@ namespace CybeZa.Controls
         }
 
         public bool AutoScroll { get; set; }
+
+        /// <summary>The height the text needs at the view's width.</summary>
+        public new int PreferredHeight
+        {
+            get { return TextRenderer.MeasureText(Text ?? "", Font, new System.Drawing.Size(Width, int.MaxValue), TextFormatFlags.WordBreak).Height + Padding.Vertical; }
+        }
     }
 
     public class TextView : System.Windows.Forms.TextBox

@@ -126,6 +126,107 @@ CREATE FUNCTION "TSD_A_6802_AFTER_IMPORT"("DocId" int, "UserId" int, OUT result 
 $$ LANGUAGE sql;
 
 -- 911709, 911714, 911732 ----------------------------------------------------------------------
+-- 911709: placement of pallets to picking locations. The container types a warehouse may
+-- process; a place is allowed for a pallet while it has open cells.
+CREATE TABLE container_type_processing (warehouse_id int REFERENCES warehouses, container_type_id int NOT NULL);
+INSERT INTO container_type_processing VALUES (1, 1);
+-- One row a placement done.
+CREATE TABLE placements (
+    id serial PRIMARY KEY, warehouse_id int, user_id int, container_id int REFERENCES containers,
+    storage_place_id int REFERENCES storage_places, barcode text, at timestamp NOT NULL DEFAULT now());
+
+-- The places of the warehouse a pallet of an allowed type may go to (codes 20209: a new pallet,
+-- 20211: a pallet that already stands in a place).
+CREATE FUNCTION "Stnd_GetSelStoragePlaceListAllowingProcessing"("@warehouse_id" int, "@user_id" int, "@container_code" text,
+    OUT "@result" int, OUT message text, OUT places text) AS $$
+DECLARE c containers;
+BEGIN
+    SELECT * INTO c FROM containers WHERE code = "@container_code" AND warehouse_id = "@warehouse_id";
+    IF c IS NULL THEN
+        "@result" := 0; message := 'Паллета ' || coalesce("@container_code", '') || ' не найдена на складе'; RETURN;
+    END IF;
+    IF NOT EXISTS (SELECT 1 FROM container_type_processing WHERE warehouse_id = "@warehouse_id" AND container_type_id = c.container_type_id) THEN
+        "@result" := 0; message := 'Тара ' || c.code || ' не обрабатывается на этом складе'; RETURN;
+    END IF;
+    SELECT string_agg(barcode, ', ' ORDER BY barcode) INTO places FROM storage_places
+    WHERE warehouse_id = "@warehouse_id" AND cells_open > 0 AND storage_place_id IS DISTINCT FROM c.storage_place_id;
+    IF places IS NULL THEN
+        "@result" := 0; message := 'Нет мест с открытыми ячейками для ' || c.code; RETURN;
+    END IF;
+    "@result" := CASE WHEN c.storage_place_id IS NULL THEN 20209 ELSE 20211 END;
+END $$ LANGUAGE plpgsql;
+
+-- Places the pallet in the scanned place: records the placement, moves the pallet and its goods,
+-- takes an open cell of the new place and frees one of the old.
+CREATE FUNCTION "Stnd_ExecuteBarCodeAsStoragePlacePlacement"("@warehouse_id" int, "@user_id" int, "@container_code" text,
+    "@storage_place_id" int, "@barcode" text, OUT "@result" int, OUT message text) AS $$
+DECLARE c containers; p storage_places;
+BEGIN
+    SELECT * INTO c FROM containers WHERE code = "@container_code" AND warehouse_id = "@warehouse_id";
+    SELECT * INTO p FROM storage_places WHERE storage_place_id = "@storage_place_id" AND barcode = "@barcode";
+    IF c IS NULL OR NOT EXISTS (SELECT 1 FROM container_type_processing WHERE warehouse_id = "@warehouse_id" AND container_type_id = c.container_type_id) THEN
+        "@result" := 0; message := 'Паллета ' || coalesce("@container_code", '') || ' не может быть размещена'; RETURN;
+    END IF;
+    IF p IS NULL OR p.warehouse_id IS DISTINCT FROM "@warehouse_id" THEN
+        "@result" := 0; message := 'Место ' || coalesce("@barcode", '') || ' не на этом складе'; RETURN;
+    END IF;
+    IF p.storage_place_id = c.storage_place_id THEN
+        "@result" := 0; message := 'Паллета ' || c.code || ' уже в месте ' || p.barcode; RETURN;
+    END IF;
+    IF p.cells_open <= 0 THEN
+        "@result" := 0; message := 'В месте ' || p.barcode || ' нет открытых ячеек'; RETURN;
+    END IF;
+    INSERT INTO placements (warehouse_id, user_id, container_id, storage_place_id, barcode)
+    VALUES ("@warehouse_id", "@user_id", c.container_id, p.storage_place_id, "@barcode");
+    UPDATE storage_places SET cells_used = cells_used + 1, cells_open = cells_open - 1 WHERE storage_place_id = p.storage_place_id;
+    UPDATE storage_places SET cells_used = cells_used - 1, cells_open = cells_open + 1 WHERE storage_place_id = c.storage_place_id;
+    UPDATE containers SET storage_place_id = p.storage_place_id WHERE container_id = c.container_id;
+    UPDATE stock SET storage_place_id = p.storage_place_id WHERE container_id = c.container_id;
+    "@result" := 1; message := 'Паллета ' || c.code || ' размещена в ' || p.barcode;
+END $$ LANGUAGE plpgsql;
+
+-- 911714: orders to cancel a redeem. The terminal names the procedure and its parameters by
+-- hidden strings: IN manufacturer "-1631903134", spare part "-1631903152", IMEI "-1631903138";
+-- OUT flag "-1631903070" (bit 0: done, bit 1: show the message), done "-1631903087", message
+-- "-1631903012". An IMEI already in an order is refused.
+CREATE TABLE cancel_redeem_orders (
+    id serial PRIMARY KEY, manufacturer text, spare text, imei text, at timestamp NOT NULL DEFAULT now());
+
+CREATE FUNCTION "-1631903156"("-1631903134" text DEFAULT NULL, "-1631903152" text DEFAULT NULL, "-1631903138" text DEFAULT NULL,
+    OUT "-1631903070" int, OUT "-1631903087" boolean, OUT "-1631903012" text) AS $$
+DECLARE other int;
+BEGIN
+    SELECT id INTO other FROM cancel_redeem_orders WHERE imei = nullif("-1631903138", '');
+    IF other IS NOT NULL THEN
+        "-1631903070" := 2; "-1631903087" := false;
+        "-1631903012" := 'IMEI ' || "-1631903138" || ' уже в заявке ' || other; RETURN;
+    END IF;
+    INSERT INTO cancel_redeem_orders (manufacturer, spare, imei)
+    VALUES (nullif("-1631903134", ''), nullif("-1631903152", ''), nullif("-1631903138", ''));
+    "-1631903070" := 1; "-1631903087" := true;
+END $$ LANGUAGE plpgsql;
+
+-- 911732: pallet storage places with their status (an item of the list 'storage_places') and
+-- the goods a place holds.
+CREATE TABLE item_names (list text, item int, name text NOT NULL, PRIMARY KEY (list, item));
+INSERT INTO item_names VALUES ('storage_places', 1, 'Активен'), ('storage_places', 2, 'Заблокирован');
+CREATE TABLE pallet_storage_place_status (storage_place_id int PRIMARY KEY REFERENCES storage_places, status int NOT NULL);
+INSERT INTO pallet_storage_place_status VALUES (101, 1), (102, 1), (103, 2), (201, 1);
+CREATE VIEW pallet_storage_places AS
+    SELECT sp.storage_place_id AS sc_storage_place_id, sp.barcode, sp.name AS storage_place_short_name, s.status
+    FROM storage_places sp JOIN pallet_storage_place_status s USING (storage_place_id) ORDER BY sp.barcode;
+
+CREATE FUNCTION getitemname(list text, item int) RETURNS text AS $$
+    SELECT name FROM item_names WHERE item_names.list = $1 AND item_names.item = $2
+$$ LANGUAGE sql;
+
+-- The goods of a place (null: any) in a warehouse (null: any), of a goods item (null: any).
+CREATE FUNCTION tfncgetinventoriesbypartialstoragecoefficient(warehouse_id int, goods_id int, storage_place_id int)
+RETURNS TABLE (tfbtrgoodsfullname text, ttransitgoodstotalcount numeric, tsc_nomenclature_id int) AS $$
+    SELECT g.name, sum(s.quantity), g.goods_id FROM stock s JOIN goods g USING (goods_id) JOIN storage_places sp USING (storage_place_id)
+    WHERE ($1 IS NULL OR sp.warehouse_id = $1) AND ($2 IS NULL OR g.goods_id = $2) AND ($3 IS NULL OR s.storage_place_id = $3)
+    GROUP BY g.goods_id, g.name ORDER BY g.name
+$$ LANGUAGE sql;
 -- (end of 911709, 911714, 911732)
 
 
