@@ -180,7 +180,9 @@ namespace CybeZa.Controls
             {
                 var grid = new DBDataGrid { Dock = DockStyle.Fill };
                 grid.Bind(Query(SelectSQL, null), Columns);
-                grid.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { list.DialogResult = DialogResult.OK; e.Handled = true; } };
+                // Taken by the form before the grid moves its current row down on Enter.
+                list.KeyPreview = true;
+                list.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { list.DialogResult = DialogResult.OK; e.Handled = true; } };
                 grid.CellDoubleClick += (s, e) => list.DialogResult = DialogResult.OK;
                 list.Controls.Add(grid);
                 var row = list.ShowDialog(FindForm()) == DialogResult.OK ? grid.SetParameters() : null;
