@@ -138,4 +138,68 @@ $$ LANGUAGE sql;
 
 
 -- 911710 --------------------------------------------------------------------------------------
+-- Decomposition (911710 on its base 911706): what a source container holds goes, line by line,
+-- into subdivisions (containers) on storage places. A line without a subdivision waits for a new one.
+CREATE TABLE goods_precision (goods_id int PRIMARY KEY REFERENCES goods, decimals int NOT NULL);
+INSERT INTO goods_precision VALUES (1, 1), (2, 0), (3, 0);
+INSERT INTO containers VALUES (7101, 1, 'K-7101', 'Короб K-7101', 2, NULL), (7102, 1, 'K-7102', 'Короб K-7102', 2, NULL);
+CREATE TABLE decomposition_lines (
+    id serial PRIMARY KEY, source_container_id int NOT NULL REFERENCES containers,
+    container_id int REFERENCES containers, storage_place_id int NOT NULL REFERENCES storage_places,
+    quantity numeric NOT NULL, reason_name text, reason_description text, user_id int);
+
+-- What a source container holds that is not in decomposition lines yet.
+CREATE FUNCTION decomposition_available(p_source int) RETURNS numeric AS $$
+    SELECT coalesce((SELECT sum(quantity) FROM stock WHERE container_id = p_source), 0)
+         - coalesce((SELECT sum(quantity) FROM decomposition_lines WHERE source_container_id = p_source), 0)
+$$ LANGUAGE sql;
+
+-- The source: a container with something left to decompose; its quantities take the decimals of its goods.
+CREATE FUNCTION "Container_SELECT_Source_Validation"(control_value text)
+RETURNS TABLE ("SourceContainerId" int, "SourceAvailable" numeric, "Precision1300" int) AS $$
+    SELECT c.container_id, decomposition_available(c.container_id), coalesce(max(p.decimals), 0)
+    FROM containers c JOIN stock s ON s.container_id = c.container_id LEFT JOIN goods_precision p ON p.goods_id = s.goods_id
+    WHERE c.code = $1 GROUP BY c.container_id HAVING decomposition_available(c.container_id) > 0
+$$ LANGUAGE sql;
+
+-- The subdivisions: any container but the source.
+CREATE FUNCTION "Container_SELECT_Simple_For_Select"("SourceContainerId" int DEFAULT NULL)
+RETURNS TABLE ("ValidationMessage" text, "ContainerName" text) AS $$
+    SELECT code, name FROM containers WHERE container_id IS DISTINCT FROM $1 ORDER BY code
+$$ LANGUAGE sql;
+
+CREATE FUNCTION "Container_SELECT_Copy_Validation"(control_value text, "SourceContainerId" int DEFAULT NULL)
+RETURNS TABLE ("ValidationMessage" text, "Container" text, "ContainerName" text, "IsActive" int) AS $$
+    SELECT code, code, name, container_type_id FROM containers WHERE code = $1 AND container_id IS DISTINCT FROM $2
+$$ LANGUAGE sql;
+
+-- A pass of the destination place form: the reason the next line is made for.
+CREATE FUNCTION "BehavModule_Tube_Q_N_Cell_Collection"("SourceContainerId" int, "SourceQuantity" numeric, "Subdivision" text DEFAULT NULL)
+RETURNS TABLE ("Decomposition_CREATION_REASON_NAME" text, "Decomposition_REASON_DESCRIPTION" text) AS $$
+    SELECT 'Разложение ' || c.code,
+           'строка ' || (SELECT count(*) + 1 FROM decomposition_lines WHERE source_container_id = $1)
+           || ', осталось ' || $2 || ', в ' || coalesce($3, 'новое подразделение')
+    FROM containers c WHERE c.container_id = $1
+$$ LANGUAGE sql;
+
+-- The most the next line may take: the rest of the source, and no more than the container still holds.
+CREATE FUNCTION "ReuseOperation_SELECT_QUANTITY_BALANCE"("SourceContainerId" int, "SourceQuantity" numeric)
+RETURNS numeric AS $$
+    SELECT least($2, decomposition_available($1))
+$$ LANGUAGE sql;
+
+-- A line of the decomposition document.
+CREATE FUNCTION "Decomposition_INSERT_DocumentLine"("SourceContainerId" int, "StoragePlaceId" int, "Quantity" numeric,
+    "Subdivision" text DEFAULT NULL, "ReasonName" text DEFAULT NULL, "ReasonDescription" text DEFAULT NULL,
+    "UserId" int DEFAULT NULL, OUT result int, OUT message text) AS $$
+BEGIN
+    IF "Quantity" > decomposition_available("SourceContainerId") THEN
+        result := 0; message := 'Количество ' || "Quantity" || ' больше, чем осталось в таре'; RETURN;
+    END IF;
+    INSERT INTO decomposition_lines (source_container_id, container_id, storage_place_id, quantity, reason_name, reason_description, user_id)
+    VALUES ("SourceContainerId", (SELECT container_id FROM containers WHERE code = "Subdivision"), "StoragePlaceId",
+            "Quantity", "ReasonName", "ReasonDescription", "UserId");
+    result := 1;
+    message := 'Строка записана: ' || "Quantity" || ' в ' || coalesce("Subdivision", 'новое подразделение');
+END $$ LANGUAGE plpgsql;
 -- (end of 911710)
