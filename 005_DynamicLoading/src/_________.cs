@@ -43,6 +43,16 @@ internal sealed class ContainerQuantityAdapter : SpCallCommandAdapterBase<Simple
 	
 	protected override bool IsLocal { get { return false; } }
 	#endregion
+
+	#region Parameters (4 items)
+	public int DocId { set { Parameters[_DocIdParameterName] = value; } }
+
+	public int UserId { set { Parameters[_UserIdParameterName] = value; } }
+
+	public int ContainerId { set { Parameters[_ContainerIdParameterName] = value; } }
+
+	public decimal InputQuantity { set { Parameters[_InputQuantityParameterName] = value; } }
+	#endregion
 }
 
 /// <summary>
@@ -73,5 +83,11 @@ internal sealed class DocumentFinishAdapter : SpCallCommandAdapterBase<SimpleSpC
 	protected override string CommandText { get { return @"SQL_911_7_2_4/sp_ProcessDocEndWork"; } }
 	
 	protected override bool IsLocal { get { return false; } }
+	#endregion
+
+	#region Parameters (2 items)
+	public int DocId { set { Parameters[_DocIdParameterName] = value; } }
+
+	public int UserId { set { Parameters[_UserIdParameterName] = value; } }
 	#endregion
 }

@@ -1,6 +1,8 @@
 using System.Collections;
+using System.Data;
 using System.Data.SqlClient;
 using System.Data.SqlTypes;
+using CybeZa.Database;
 using CybeZa.Database.Adapters;
 
 internal sealed class SimpleSpCallAdapter : SpCallCommandAdapterBase<SimpleSpCallResult>
@@ -38,4 +40,24 @@ internal sealed class SimpleSpCallAdapter : SpCallCommandAdapterBase<SimpleSpCal
   private static readonly string referenceFileTableName = "CustomerReferenceFile";
 
   private static readonly string referenceIdColumnName = "CCRefId";
+
+  public int Id { set { Parameters[idParameterName] = value; } }
+
+  /// <summary>
+  /// Checks an Id typed into the form: the reference file row of that Id.
+  /// </summary>
+  internal static string ReferenceFileValidatingSql
+  {
+    get { return string.Format("SELECT * FROM \"{0}\" WHERE \"{1}\"::text = @control_value", referenceFileTableName, idColumnName); }
+  }
+
+  /// <summary>
+  /// The reference files whose CCRefId is set but matches the Id of no reference file.
+  /// </summary>
+  internal static DataTable SelectNonMatchedReferenceFiles()
+  {
+    return Connector.ExecuteQuery(string.Format(
+      "SELECT f.* FROM \"{0}\" f WHERE f.\"{2}\" IS NOT NULL AND NOT EXISTS (SELECT 1 FROM \"{0}\" c WHERE c.\"{1}\" = f.\"{2}\") ORDER BY f.\"{1}\"",
+      referenceFileTableName, idColumnName, referenceIdColumnName), null, null);
+  }
 }

@@ -15,6 +15,10 @@ namespace CybeZa.DynamicLoading
 	/// </summary>
 	public class Algorithm911722 : FixTaskWorksAlgorithm
 	{
+		public Algorithm911722(IParameterable caller, System.Collections.Hashtable parameters) : base(caller, parameters)
+		{
+		}
+
 		protected override void InitSelDocForm()
 		{
 			// Any host request for a selection form fails here rather than showing one.

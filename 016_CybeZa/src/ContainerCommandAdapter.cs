@@ -25,4 +25,12 @@ internal sealed class ContainerCommandAdapter : SpCallCommandAdapterBase<SimpleS
 	protected override string CommandText				{ get { return "ft_idoc_add_doc_to_place"; } }
 	protected override bool IsLocal						{ get { return false; } }
 	#endregion
+
+	#region Установка параметров
+	internal void SetDocId(int value)					{ Parameters[dId] = value; }
+	internal void SetSectionId(int value)				{ Parameters[sectionId] = value; }
+	internal void SetContainerId(int value)				{ Parameters[containerId] = value; }
+	internal void SetUserId(int value)					{ Parameters[userId] = value; }
+	internal void SetWarehouseId(int value)				{ Parameters[warehouseId] = value; }
+	#endregion
 }

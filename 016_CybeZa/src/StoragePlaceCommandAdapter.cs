@@ -24,4 +24,14 @@ internal sealed class StoragePlaceCommandAdapter : SpCallCommandAdapterBase<Simp
 	protected override string CommandText				{ get { return "ft_idoc_add_doc_to_place_getstorageid"; } }
 	protected override bool IsLocal						{ get { return false; } }
 	#endregion
+
+	#region Установка параметров
+	internal void SetDocId(int value)					{ Parameters[dId] = value; }
+	/// <summary>
+	/// The place goes under the barcode parameter: the procedure gets the storage id from it.
+	/// </summary>
+	internal void SetStoragePlaceId(int value)			{ Parameters[barCode] = value; }
+	internal void SetContainerId(int value)				{ Parameters[containerId] = value; }
+	internal void SetUserId(int value)					{ Parameters[userId] = value; }
+	#endregion
 }

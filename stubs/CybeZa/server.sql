@@ -130,6 +130,155 @@ $$ LANGUAGE sql;
 
 
 -- 911724, 911734, 911716, 911722 --------------------------------------------------------------
+-- 911724: moving documents (kind 911724). Each takes goods to its cell; move_plan holds the lines
+-- to move (a container and how much), move_confirm the lines the terminal confirmed.
+INSERT INTO doc VALUES (7241, 'ПЕР-7241', 1, 911724, NULL, 1), (7242, 'ПЕР-7242', 1, 911724, NULL, 1);
+CREATE TABLE move_docs (did int PRIMARY KEY REFERENCES doc, storage_place_id int REFERENCES storage_places, user_id int REFERENCES users);
+CREATE TABLE move_plan (did int REFERENCES move_docs, container_id int REFERENCES containers, quantity numeric NOT NULL);
+CREATE TABLE move_confirm (
+    id serial PRIMARY KEY, did int REFERENCES move_docs, container_id int REFERENCES containers,
+    quantity numeric NOT NULL, user_id int, at timestamp NOT NULL DEFAULT now());
+INSERT INTO move_docs VALUES (7241, 103, 1), (7242, 102, 1);
+INSERT INTO move_plan VALUES (7241, 501, 20), (7241, 503, 12), (7242, 502, 40);
+
+-- The document list: the open moving documents of the warehouse.
+CREATE FUNCTION "sp_CreateDoc"("PERSON_WAREHOUSE_ID" int DEFAULT NULL)
+RETURNS TABLE (did int, "docNum" text, "cellNum" text, barcode text, "userName" text) AS $$
+    SELECT d.did, d.dcode, sp.name, sp.barcode, u.name
+    FROM doc d JOIN move_docs m USING (did) JOIN storage_places sp USING (storage_place_id) LEFT JOIN users u USING (user_id)
+    WHERE d.dconcept = 911724 AND d.dstate = 1 AND ($1 IS NULL OR d.warehouse_id = $1) ORDER BY d.did
+$$ LANGUAGE sql;
+
+-- Checks a typed document: an open moving document of the warehouse, with its counts of lines.
+CREATE FUNCTION "sp_FinishDoc"(control_value text, "PERSON_WAREHOUSE_ID" int DEFAULT NULL)
+RETURNS TABLE (did int, "Принят документ" text, "Строки к перемещению" bigint, "Строки для подтверждения" bigint) AS $$
+    SELECT d.did, d.dcode,
+        (SELECT count(*) FROM move_plan p WHERE p.did = d.did),
+        (SELECT count(*) FROM move_plan p WHERE p.did = d.did
+            AND p.quantity > (SELECT coalesce(sum(c.quantity), 0) FROM move_confirm c WHERE c.did = p.did AND c.container_id = p.container_id))
+    FROM doc d
+    WHERE d.did::text = $1 AND d.dconcept = 911724 AND d.dstate = 1 AND ($2 IS NULL OR d.warehouse_id = $2)
+$$ LANGUAGE sql;
+
+-- Records a confirmed line: the container must be in the document, the quantity within what is left.
+CREATE FUNCTION "SQL_911_7_2_4/sp_AddToConfirmDetail"("DOC_ID" int, "USER_ID" int, "CONTAINER_ID" int, "INPUT_QUANTITY" numeric,
+    OUT "MESSAGE_ID" int, OUT message text) AS $$
+DECLARE
+    planned numeric;
+    left_over numeric;
+BEGIN
+    SELECT sum(quantity) INTO planned FROM move_plan WHERE did = "DOC_ID" AND container_id = "CONTAINER_ID";
+    IF planned IS NULL THEN
+        "MESSAGE_ID" := 0;
+        message := 'Тары ' || coalesce((SELECT code FROM containers WHERE container_id = "CONTAINER_ID"), '') || ' нет в документе';
+        RETURN;
+    END IF;
+    left_over := planned - (SELECT coalesce(sum(quantity), 0) FROM move_confirm WHERE did = "DOC_ID" AND container_id = "CONTAINER_ID");
+    IF "INPUT_QUANTITY" > left_over THEN
+        "MESSAGE_ID" := 0; message := 'Осталось переместить ' || left_over; RETURN;
+    END IF;
+    INSERT INTO move_confirm (did, container_id, quantity, user_id) VALUES ("DOC_ID", "CONTAINER_ID", "INPUT_QUANTITY", "USER_ID");
+    "MESSAGE_ID" := 1; message := 'Строка записана';
+END $$ LANGUAGE plpgsql;
+
+-- Ends the work on a moving document: it is closed with the lines confirmed so far.
+CREATE FUNCTION "SQL_911_7_2_4/sp_ProcessDocEndWork"("DOC_ID" int, "USER_ID" int, OUT "MESSAGE_ID" int, OUT message text) AS $$
+BEGIN
+    UPDATE doc SET dstate = 2 WHERE did = "DOC_ID" AND dconcept = 911724 AND dstate = 1;
+    IF NOT FOUND THEN
+        "MESSAGE_ID" := 0; message := 'Документ ' || coalesce("DOC_ID"::text, '') || ' не открыт'; RETURN;
+    END IF;
+    INSERT INTO doc_events (did, procedure, user_id) VALUES ("DOC_ID", 'sp_ProcessDocEndWork', "USER_ID");
+    "MESSAGE_ID" := 1;
+    message := 'Документ ' || (SELECT dcode FROM doc WHERE did = "DOC_ID") || ' завершен, строк: ' || (SELECT count(*) FROM move_confirm WHERE did = "DOC_ID");
+END $$ LANGUAGE plpgsql;
+
+-- 911734: receiving documents (kind 911734) in packaging; idoc_places holds each container accepted
+-- for a document and the place it went to.
+INSERT INTO doc VALUES (7341, 'ПРМ-7341', 1, 911734, NULL, 1), (7342, 'ПРМ-7342', 1, 911734, NULL, 1);
+CREATE TABLE idoc_places (
+    id serial PRIMARY KEY, did int REFERENCES doc, container_id int REFERENCES containers,
+    storage_place_id int REFERENCES storage_places, user_id int, at timestamp NOT NULL DEFAULT now());
+INSERT INTO idoc_places (did, container_id, storage_place_id, user_id) VALUES (7341, 502, 102, 1);
+
+CREATE FUNCTION "IDoc_AcceptDocumentReceivingDocs_SelectDoc@singledoc"("@warehouseid" int DEFAULT NULL)
+RETURNS TABLE ("DID" int, "DOCNUMBER" text) AS $$
+    SELECT did, dcode FROM doc WHERE dconcept = 911734 AND dstate = 1 AND ($1 IS NULL OR warehouse_id = $1) ORDER BY did
+$$ LANGUAGE sql;
+
+-- Checks a typed document. DYDOCUMENTINFOID: how many containers were accepted for it (0: none yet).
+CREATE FUNCTION "AcceptDocumentReceivingDocs"(control_value text, "@warehouseid" int DEFAULT NULL)
+RETURNS TABLE ("DID" int, "DOCNUMBER" text, "DYDOCUMENTINFOID" bigint, "DOCUMENTNUMBER" text, "DOCUMENTSTATUS" int,
+    "DOCUMENTWAREHOUSE" int, "Принято тар" bigint) AS $$
+    SELECT d.did, d.dcode, n.accepted, d.dcode, d.dstate, d.warehouse_id, n.accepted
+    FROM doc d, LATERAL (SELECT count(*) AS accepted FROM idoc_places p WHERE p.did = d.did) n
+    WHERE d.did::text = $1 AND d.dconcept = 911734 AND d.dstate = 1 AND ($2 IS NULL OR d.warehouse_id = $2)
+$$ LANGUAGE sql;
+
+-- Accepts a container for the document: it must be of the document's warehouse.
+CREATE FUNCTION "ft_idoc_add_doc_to_place"(did int, container_id int, "@userid" int, "DOCUMENTWAREHOUSE" int DEFAULT NULL,
+    OUT "@vcode" int, OUT message text) AS $$
+BEGIN
+    IF NOT EXISTS (SELECT 1 FROM doc d WHERE d.did = $1 AND d.dconcept = 911734) THEN
+        "@vcode" := 0; message := 'Документ ' || coalesce($1::text, '') || ' не найден'; RETURN;
+    END IF;
+    IF NOT EXISTS (SELECT 1 FROM containers c WHERE c.container_id = $2 AND c.warehouse_id = $4) THEN
+        "@vcode" := 0;
+        message := 'Тара ' || coalesce((SELECT code FROM containers c WHERE c.container_id = $2), '') || ' не с этого склада';
+        RETURN;
+    END IF;
+    INSERT INTO idoc_places (did, container_id, user_id) VALUES ($1, $2, $3);
+    "@vcode" := 1;
+END $$ LANGUAGE plpgsql;
+
+-- Places the container accepted last for the document. "barcode" identifies the place: its
+-- barcode or its id; the place must be of the document's warehouse.
+CREATE FUNCTION "ft_idoc_add_doc_to_place_getstorageid"(did int, barcode text, container_id int, "@userid" int,
+    OUT "@vcode" int, OUT message text) AS $$
+DECLARE
+    place int;
+    line int;
+BEGIN
+    SELECT sp.storage_place_id INTO place FROM storage_places sp JOIN doc d ON d.warehouse_id = sp.warehouse_id
+    WHERE d.did = $1 AND (sp.barcode = $2 OR sp.storage_place_id::text = $2);
+    IF place IS NULL THEN
+        "@vcode" := 0; message := 'Место хранения не с этого склада'; RETURN;
+    END IF;
+    SELECT max(p.id) INTO line FROM idoc_places p WHERE p.did = $1 AND p.container_id = $3 AND p.storage_place_id IS NULL;
+    IF line IS NULL THEN
+        "@vcode" := 0; message := 'Тара не принята по документу'; RETURN;
+    END IF;
+    UPDATE idoc_places SET storage_place_id = place, user_id = $4 WHERE id = line;
+    UPDATE containers c SET storage_place_id = place WHERE c.container_id = $3;
+    UPDATE stock s SET storage_place_id = place WHERE s.container_id = $3;
+    "@vcode" := 1;
+END $$ LANGUAGE plpgsql;
+
+-- 911716: the customer's reference files. CCRefId is the Id of the file's CC record, a row of the
+-- same table; Detected is the file detection flag.
+CREATE TABLE "CustomerReferenceFile" ("Id" int PRIMARY KEY, "FileName" text NOT NULL, "CCRefId" int, "Detected" boolean NOT NULL DEFAULT false);
+INSERT INTO "CustomerReferenceFile" VALUES
+    (1, 'price.xml', NULL, false), (2, 'units.xml', NULL, false), (3, 'stock.xml', 99, true),
+    (4, 'goods.xml', 5, true), (5, 'goods.xml', NULL, true);
+
+-- Sets the detection flag of a file, creating its CC record when its CCRefId matches none.
+CREATE FUNCTION "dbo.CreateCCReferenceFileRecord"("Id" int, OUT "ReturnCode" int, OUT message text) AS $$
+DECLARE
+    f "CustomerReferenceFile";
+    cc int;
+BEGIN
+    SELECT * INTO f FROM "CustomerReferenceFile" r WHERE r."Id" = $1;
+    IF NOT FOUND THEN
+        "ReturnCode" := 0; message := 'Справочный файл ' || coalesce($1::text, '') || ' не найден'; RETURN;
+    END IF;
+    SELECT r."Id" INTO cc FROM "CustomerReferenceFile" r WHERE r."Id" = f."CCRefId";
+    IF cc IS NULL THEN
+        INSERT INTO "CustomerReferenceFile" ("Id", "FileName", "Detected")
+        SELECT max(r."Id") + 1, f."FileName", true FROM "CustomerReferenceFile" r RETURNING "CustomerReferenceFile"."Id" INTO cc;
+    END IF;
+    UPDATE "CustomerReferenceFile" r SET "CCRefId" = cc, "Detected" = true WHERE r."Id" = $1;
+    "ReturnCode" := 1; message := 'Файл ' || f."FileName" || ': флаг обнаружения установлен, запись ' || cc;
+END $$ LANGUAGE plpgsql;
 -- (end of 911724, 911734, 911716, 911722)
 
 

@@ -25,5 +25,35 @@ namespace CybeZa.DynamicLoading.Алгоритм911724 {
         [global::System.Diagnostics.CodeAnalysis.SuppressMessageAttribute("Microsoft.Performance", "CA1811:AvoidUncalledPrivateCode")]
         internal QueryStrings() {
         }
+        
+        /// <summary>
+        ///   Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        internal static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("CybeZa.DynamicLoading.Алгоритм911724.QueryStrings", typeof(QueryStrings).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        internal static string Query1001 {
+            get {
+                return ResourceManager.GetString("Query1001", resourceCulture);
+            }
+        }
+        
+        internal static string Query1002 {
+            get {
+                return ResourceManager.GetString("Query1002", resourceCulture);
+            }
+        }
+        
+        internal static string Query1004 {
+            get {
+                return ResourceManager.GetString("Query1004", resourceCulture);
+            }
+        }
     }
 }
