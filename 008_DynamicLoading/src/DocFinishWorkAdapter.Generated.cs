@@ -23,4 +23,13 @@ internal sealed class DocFinishWorkAdapter : CybeZa.Database.Adapters.SpCallComm
 	protected override bool IsLocal => false;
 	#endregion
 
+	#region Methods
+	public void SetDocumentId(int dId) {
+		Parameters[_p_dId] = dId;
+	}
+
+	public void SetUserId(int userId) {
+		Parameters[_p_StorageId] = userId;
+	}
+	#endregion
 }

@@ -15,4 +15,9 @@ internal sealed class DocumentDeleteAdapter : CybeZa.Database.Adapters.ScalarCom
 	protected override bool IsLocal => false;
 	#endregion
 
+	#region Methods
+	public void SetDocumentId(int dId) {
+		Parameters[_p_dId] = dId;
+	}
+	#endregion
 }

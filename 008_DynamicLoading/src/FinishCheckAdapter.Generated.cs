@@ -14,4 +14,9 @@ internal sealed class FinishCheckAdapter : CybeZa.Database.Adapters.ScalarComman
 	protected override bool IsLocal => false;
 	#endregion
 
+	#region Methods
+	public void SetDocumentId(int dId) {
+		Parameters[_p_dId] = dId;
+	}
+	#endregion
 }

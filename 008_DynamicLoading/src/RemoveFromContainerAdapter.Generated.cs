@@ -24,4 +24,26 @@ internal sealed class RemoveFromContainerAdapter : CybeZa.Database.Adapters.SpCa
 	protected override string CommandText => "UC_p_Storage_FixContainerDocumentAction_Check";
 	protected override bool IsLocal => false;
 	#endregion
+
+	#region Methods
+	public void SetDocumentId(int dId) {
+		Parameters[_p_dId] = dId;
+	}
+
+	public void SetUserId(int userId) {
+		Parameters[_p_StorageId] = userId;
+	}
+
+	public void SetSrcPlaceId(int placeId) {
+		Parameters[_p_PlaceId_Src] = placeId;
+	}
+
+	public void SetDstContainerId(int containerId) {
+		Parameters[_p_Container_Id_Dst] = containerId;
+	}
+
+	public void SetPutFileContainer(int putFileContainer) {
+		Parameters[_p_Put_File_Container] = putFileContainer;
+	}
+	#endregion
 }

@@ -3,7 +3,7 @@ internal sealed class SuccessStoreAdapter : CybeZa.Database.Adapters.SpCallComma
 
 	#region Parameters
 	private static readonly int[] s_successResultValues = new int[] {
-		1
+		1, 2
 	};
 
 	private static readonly string _p_StorageId = "@storage_id";
@@ -21,4 +21,21 @@ internal sealed class SuccessStoreAdapter : CybeZa.Database.Adapters.SpCallComma
 	protected override bool IsLocal => false;
 	#endregion
 
+	#region Methods
+	public void SetDocumentId(int dId) {
+		Parameters[_p_dId] = dId;
+	}
+
+	public void SetUserId(int userId) {
+		Parameters[_p_StorageId] = userId;
+	}
+
+	public void SetSrcPlaceId(int placeId) {
+		Parameters[_p_PlaceId_Src] = placeId;
+	}
+
+	public void SetDstContainerId(int containerId) {
+		Parameters[_p_Container_Id_Dst] = containerId;
+	}
+	#endregion
 }

@@ -191,6 +191,22 @@ namespace CybeZa.Core
             }
         }
 
+        private bool activated;
+
+        protected override void OnActivated(EventArgs e)
+        {
+            activated = true;
+            base.OnActivated(e);
+        }
+
+        /// <summary>A shown terminal form is the active one; without a window manager (Xvfb)
+        /// Mono never activates it, so Activated is raised here when it has not come.</summary>
+        protected override void OnShown(EventArgs e)
+        {
+            base.OnShown(e);
+            if (!activated) OnActivated(e);
+        }
+
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
             var action = alMain.Actions.FirstOrDefault(a => a.Enabled && a.Shortcut == keyData);
