@@ -20,6 +20,9 @@ public static class Program
         try
         {
             Run(args[0]);
+            // Windows a job leaves open (the platform's find window) stay until the user closes them.
+            while (Application.OpenForms.Count > 0)
+                Application.Run(Application.OpenForms[0]);
             return 0;
         }
         catch (Exception e)
