@@ -74,7 +74,7 @@ namespace CybeZa.DynamicLoading
 
 		protected SelQuantityForm _SelQuantityForm => Utils.GetLazyPropertyValue(ref _selQuantityForm, InitSelQuantityForm);
 
-		protected ContainerInfo _DstContainerInfo => Utils.GetLazyPropertyValue(ref _dstContainerInfo, () => _dstContainerInfo = new ContainerInfo(_SelDstContainerForm));
+		protected ContainerInfo _DstContainerInfo => _dstContainerInfo ?? (_dstContainerInfo = new ContainerInfo(_SelDstContainerForm));
 
 		private void InitSelDstContainerForm()
 		{
