@@ -14,6 +14,7 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Windows.Forms;
 using CybeZa.Database;
+using Npgsql;
 
 namespace CybeZa.Controls
 {
@@ -152,13 +153,17 @@ namespace CybeZa.Controls
             }, positional);
         }
 
-        /// <summary>Checks a typed value; a valid one becomes the Value with its row kept.</summary>
-        public bool Validate(string typed)
+        /// <summary>Checks a typed value (or a <paramref name="picked"/> list row's); a valid one
+        /// becomes the Value with its row kept.</summary>
+        public bool Validate(string typed, Hashtable picked = null)
         {
-            Hashtable row = Row != null && Convert.ToString(value, CultureInfo.InvariantCulture) == typed ? Row : new Hashtable(StringComparer.OrdinalIgnoreCase);
+            Hashtable row = picked ?? (Row != null && Convert.ToString(value, CultureInfo.InvariantCulture) == typed ? Row : new Hashtable(StringComparer.OrdinalIgnoreCase));
             if (!string.IsNullOrEmpty(ValidatingSQL))
             {
-                var table = Query(ValidatingSQL, typed);
+                DataTable table;
+                // A value the server cannot compare with its column (a data exception) is not found.
+                try { table = Query(ValidatingSQL, typed); }
+                catch (PostgresException e) when (e.SqlState.StartsWith("22")) { return false; }
                 if (table.Rows.Count == 0) return false;
                 object first = table.Rows[0][0];
                 if (first is DBNull || false.Equals(first) || (first is IConvertible && !(first is string) && Convert.ToDecimal(first) == 0)) return false;
@@ -182,13 +187,18 @@ namespace CybeZa.Controls
                 grid.Bind(Query(SelectSQL, null), Columns);
                 // Taken by the form before the grid moves its current row down on Enter.
                 list.KeyPreview = true;
-                list.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { list.DialogResult = DialogResult.OK; e.Handled = true; } };
+                list.KeyDown += (s, e) =>
+                {
+                    if (e.KeyCode == Keys.Enter) { list.DialogResult = DialogResult.OK; e.Handled = true; }
+                    else if (e.KeyCode == Keys.Escape) list.DialogResult = DialogResult.Cancel;
+                };
                 grid.CellDoubleClick += (s, e) => list.DialogResult = DialogResult.OK;
                 list.Controls.Add(grid);
                 var row = list.ShowDialog(FindForm()) == DialogResult.OK ? grid.SetParameters() : null;
                 if (row == null || row.Count == 0) return;
-                Row = row;
-                Value = grid.CurrentRowValue(0);
+                // The picked value is checked as a typed one, so its row and ValueChanged follow.
+                Box.Text = Convert.ToString(grid.CurrentRowValue(0), CultureInfo.InvariantCulture);
+                Validate(Box.Text, row);
             }
             Box.Focus();
         }

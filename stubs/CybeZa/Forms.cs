@@ -124,6 +124,7 @@ namespace CybeZa.AppliedForms
             alMain.Actions.Add(actCancel);
             actAccept.Execute += (s, e) => Accept();
             actCancel.Execute += (s, e) => DialogResult = DialogResult.Cancel;
+            BarcodeScanners.BarcodeScan += OnBarcodeScan;
         }
 
         public event EventHandler SelectActionExecute;
@@ -165,7 +166,29 @@ namespace CybeZa.AppliedForms
         protected override void OnShown(EventArgs e)
         {
             base.OnShown(e);
-            if (selectField != null) selectField.Box.Focus();
+            BarcodeScanners.Start();
+            if (selectField == null) return;
+            // What the user types replaces the value the field keeps from its last showing.
+            selectField.Box.Focus();
+            selectField.Box.SelectAll();
+        }
+
+        /// <summary>A scan fills the field of the form in front and accepts it, as typing and Enter do.</summary>
+        private void OnBarcodeScan(object sender, BarcodeScannerEventArgs e)
+        {
+            if (selectField == null || !IsHandleCreated) return;
+            BeginInvoke(new System.Action(() =>
+            {
+                if (Application.OpenForms.Cast<System.Windows.Forms.Form>().LastOrDefault(f => f.Visible) != this || !selectField.Enabled) return;
+                selectField.Box.Text = e.Data;
+                Accept();
+            }));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing) BarcodeScanners.BarcodeScan -= OnBarcodeScan;
+            base.Dispose(disposing);
         }
 
         /// <summary>What Enter does.</summary>

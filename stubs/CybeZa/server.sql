@@ -316,7 +316,8 @@ RETURNS TABLE ("DID" int, "DOCNUMBER" text, "DYDOCUMENTINFOID" bigint, "DOCUMENT
     WHERE d.did::text = $1 AND d.dconcept = 911734 AND d.dstate = 1 AND ($2 IS NULL OR d.warehouse_id = $2)
 $$ LANGUAGE sql;
 
--- Accepts a container for the document: it must be of the document's warehouse.
+-- Accepts a container for the document: it must be of the document's warehouse. The document's
+-- open line of the container (accepted, not yet placed) is taken up instead of adding one.
 CREATE FUNCTION "ft_idoc_add_doc_to_place"(did int, container_id int, "@userid" int, "DOCUMENTWAREHOUSE" int DEFAULT NULL,
     OUT "@vcode" int, OUT message text) AS $$
 BEGIN
@@ -328,7 +329,10 @@ BEGIN
         message := 'Тара ' || coalesce((SELECT code FROM containers c WHERE c.container_id = $2), '') || ' не с этого склада';
         RETURN;
     END IF;
-    INSERT INTO idoc_places (did, container_id, user_id) VALUES ($1, $2, $3);
+    UPDATE idoc_places p SET user_id = $3, at = now() WHERE p.did = $1 AND p.container_id = $2 AND p.storage_place_id IS NULL;
+    IF NOT FOUND THEN
+        INSERT INTO idoc_places (did, container_id, user_id) VALUES ($1, $2, $3);
+    END IF;
     "@vcode" := 1;
 END $$ LANGUAGE plpgsql;
 

@@ -30,6 +30,8 @@ public class FoundationTests : ServerTest
     public void InventoryImport_AcceptsOnlyListedDocuments_AndRecordsTheExportStart()
     {
         Ui.Run("911703",
+            Ui.Enter<ImportDocForm>("6O01"),
+            Ui.Answer("6O01"),
             Ui.Enter<ImportDocForm>("6003"),
             Ui.Answer("6003"),
             Ui.Enter<ImportDocForm>("6001"),

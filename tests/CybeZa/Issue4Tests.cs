@@ -62,6 +62,8 @@ public class Issue4Tests : ServerTest
         Ui.Run("911734",
             Ui.Enter<SelDocForm>("7342"),
             Ui.Enter<SelContainerForm>("P-0001"),
+            Ui.Escape<SelStoragePlaceForm>(),
+            Ui.Enter<SelContainerForm>("P-0001"),
             Ui.Enter<SelStoragePlaceForm>("C-01"),
             Ui.Answer("не с этого склада"),
             Ui.Enter<SelStoragePlaceForm>("B-01"),
@@ -75,12 +77,14 @@ public class Issue4Tests : ServerTest
     }
 
     [Fact]
-    public void Receiving911734_DocumentStatusZeroClearsTheHints()
+    public void Receiving911734_APickedDocumentShowsItsHints_StatusZeroClearsThem()
     {
         var hints = new List<string>();
         Action<SelContainerForm> read = f => hints.Add(Application.OpenForms.OfType<SelDocForm>().Single().ShortDescription);
         Ui.Run("911734",
-            Ui.Enter<SelDocForm>("7341"),
+            Ui.On<SelDocForm>(f => f.tfbtbDocId.Controls.OfType<Panel>().Single().Controls.OfType<Button>().Single().PerformClick(), "list"),
+            new Ui.Step { Name = "pick 7341", Matches = f => f.Controls.OfType<CybeZa.Controls.DBDataGrid>().Any(), Act = f => f.DialogResult = DialogResult.OK },
+            Ui.On<SelDocForm>(f => f.Accept()),
             Ui.On(read),
             Ui.Escape<SelContainerForm>(),
             Ui.Enter<SelDocForm>("7342"),

@@ -43,9 +43,9 @@ public class Issue5Tests : ServerTest
     }
 
     [Fact]
-    public void Reload_ClearsTheContainerOnResult1_AndEndsTheContainerStepOnResult2()
+    public void Reload_ClearsTheContainerOnResult1_AndEndsTheContainerStepOnResult2_TheNextDocumentStartsEmpty()
     {
-        object afterResult1 = "not seen";
+        object afterResult1 = "not seen", nextDocument = "not seen";
         Ui.Run("911730",
             Ui.Enter<SelDocForm>("7002"),
             Pick("N-0001"), Click("Перегрузка"),
@@ -55,8 +55,12 @@ public class Issue5Tests : ServerTest
             Pick("N-0002"), Click("Перегрузка"),
             Ui.Enter<SelStoragePlaceForm>("D-03"),
             Ui.Answer("Завершить работу", DialogResult.Yes), Ui.Answer("ремонт завершен"),
+            Ui.Enter<SelDocForm>("7001"),
+            Dst("next document", f => { nextDocument = f.tfbtbContainer.Value; f.DialogResult = DialogResult.Cancel; }),
+            Ui.Answer("Полный ремонт", DialogResult.No),
             Ui.Escape<SelDocForm>());
         Assert.Null(afterResult1);
+        Assert.Null(nextDocument);
         Assert.Equal(new[] { "301 521 1 8", "303 522 3 6" }, Lines("SELECT storage_place_id, container_id, goods_id, quantity FROM stock WHERE container_id IN (511, 512, 521, 522) ORDER BY 1"));
         Assert.Equal(new[] { "20203" }, Lines("SELECT dstate FROM doc WHERE did = 7002"));
     }

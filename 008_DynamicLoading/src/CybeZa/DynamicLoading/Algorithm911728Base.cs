@@ -174,6 +174,15 @@ namespace CybeZa.DynamicLoading
 			_SelQuantityForm.DialogResult = DialogResult.OK;
 		}
 
+		/// <summary>
+		/// A newly accepted document's container form starts empty.
+		/// </summary>
+		protected override void OnDocumentAccepted()
+		{
+			if (_selDstContainerForm != null)
+				_selDstContainerForm.Clear(false);
+		}
+
 		private void OnDstContainerAccepted(object sender, EventArgs e)
 		{
 			// A container whose quantity was recorded is cleared, so the next one is asked for.
