@@ -64,7 +64,7 @@ namespace CybeZa.DynamicLoading
             // Asked only after a container has been accepted and its first storage-place pass
             // done; on Yes the rest of the source quantity is written as one more line into the
             // same document and the source drops to zero.
-            if (_firstDestContainerRequire && _documentID != null)
+            if (!_firstDestContainerRequire && _documentID != null)
             {
                 switch (Utils.AskQuestion("Однакова количина на ограденият ресурс може да се обработи и с едно подразделение ако е избран възел. Прави ли харва едно подразделение?"))
                 {
