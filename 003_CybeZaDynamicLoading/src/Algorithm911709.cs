@@ -160,7 +160,7 @@ namespace CybeZa.DynamicLoading
             queryParameters.Add(SpAPIArguments.StoreProcedureArgName_WarehouseId, this.SetParameter(AlgorithmParameters.WarehouseId));
             queryParameters.Add(SpAPIArguments.StoreProcedureArgName_UserId, this.SetParameter(AlgorithmParameters.UserId));
             queryParameters.Add(SpAPIArguments.StoreProcedureArgName_ContainerCode, this.SetParameter(AlgorithmParameters.Container));
-            queryParameters.Add(AlgorithmParameters.StoragePlaceValue, this.SetParameter(AlgorithmParameters.StoragePlace));
+            queryParameters.Add(SpAPIArguments.StoreProcedureArgName_StoragePlaceId, this.SetParameter(AlgorithmParameters.StoragePlace));
 
             //проверяем условия запроса процедуры получения списка мест размещения
             Cursor.Current = Cursors.WaitCursor;

@@ -136,9 +136,10 @@ CREATE TABLE placements (
     storage_place_id int REFERENCES storage_places, barcode text, at timestamp NOT NULL DEFAULT now());
 
 -- The places of the warehouse a pallet of an allowed type may go to (codes 20209: a new pallet,
--- 20211: a pallet that already stands in a place).
+-- 20211: a pallet that already stands in a place). The place the terminal holds comes as a required
+-- argument; the list does not depend on it.
 CREATE FUNCTION "Stnd_GetSelStoragePlaceListAllowingProcessing"("@warehouse_id" int, "@user_id" int, "@container_code" text,
-    OUT "@result" int, OUT message text, OUT places text) AS $$
+    "@storage_place_id" int, OUT "@result" int, OUT message text, OUT places text) AS $$
 DECLARE c containers;
 BEGIN
     SELECT * INTO c FROM containers WHERE code = "@container_code" AND warehouse_id = "@warehouse_id";
