@@ -176,6 +176,7 @@ namespace Selrilio.Weather {
 
         private void checkBoxCsv_CheckedChanged(object sender, EventArgs e) {
             editCsvPath.Enabled = btnBrowseCsv.Enabled = checkBoxCsv.Checked;
+            editCsvPath_Validated(editCsvPath, EventArgs.Empty);
         }
 
         private void btnMeteoSvc_Click(object sender, EventArgs e) {

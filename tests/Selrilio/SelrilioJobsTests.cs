@@ -97,25 +97,27 @@ namespace SelrilioTests
         public void SettingsFileCreator_WritesSettingsFile()
         {
             string file = Path.Combine(Path.GetTempPath(), "selrilio-weather-" + Guid.NewGuid() + ".xml");
+            string csv = Path.ChangeExtension(file, ".csv");
+            File.WriteAllText(csv, "date;t\n");
             Drive("SettingsFileCreator",
                 Click("FormFileCreator", "--Выберите--"), Pick("Гидрометцентр России"),
                 Click("FormFileCreator", "--Выберите--"), Pick("Москва"),
                 On("FormFileCreator", f => Field<TextBox>(f, "editKladr").Text = "7700000000000"),
+                On("FormFileCreator", f => { Field<CheckBox>(f, "checkBoxCsv").Checked = true; Field<TextBox>(f, "editCsvPath").Text = csv; }),
                 Click("FormFileCreator", "Создать файл настроек"), SaveAs(file));
             XElement xml = XElement.Load(file);
             Assert.Equal("31501", (string)xml.Element("serviceId"));
             Assert.Equal("27612", (string)xml.Element("location"));
             Assert.Equal("7700000000000", (string)xml.Element("kladr"));
-            Assert.Null(xml.Element("csv"));
+            Assert.Equal(csv, (string)xml.Element("csv"));
             File.Delete(file);
+            File.Delete(csv);
         }
 
         [Fact]
-        public void SettingsFileCreator_RefusesLocalityTypeMissingCodeAndMissingCsv()
+        public void SettingsFileCreator_RefusesLocalityTypeMissingCodeAndMissingCsv_UntilCsvIsOff()
         {
             string file = Path.Combine(Path.GetTempPath(), "selrilio-weather-" + Guid.NewGuid() + ".xml");
-            string csv = Path.ChangeExtension(file, ".csv");
-            File.WriteAllText(csv, "date;t\n");
             var errors = new List<string>();
             Action<Form> note = f => errors.Add(Error(f, "btnGeolocation") + "|" + Field<TextBox>(f, "editPlaceCode").Text);
             Action<Form> csvPath(string path) => f =>
@@ -133,18 +135,17 @@ namespace SelrilioTests
                 Click("FormFileCreator", "--Выберите--"), Pick("Тверь"), On("FormFileCreator", note),
                 Click("FormFileCreator", "Создать файл настроек"), Answer("OK"),
                 Click("FormFileCreator", "--Выберите--"), Pick("Снегири"),
-                On("FormFileCreator", csvPath(csv + ".missing")),
+                On("FormFileCreator", csvPath(file + ".missing.csv")),
                 Click("FormFileCreator", "Создать файл настроек"), Answer("OK"),
-                On("FormFileCreator", csvPath(csv)),
+                On("FormFileCreator", f => Field<CheckBox>(f, "checkBoxCsv").Checked = false),
                 Click("FormFileCreator", "Создать файл настроек"), SaveAs(file));
             Assert.Equal(new[] { "Не указан источник информации о погоде", "Не указан код населенного пункта", "Файл не найден" }, shown);
             Assert.Equal(new[] { "Страна:  неподходящий тип геопонятия|", "Для выбранного геопонятия не указан населенного пункта|" }, errors);
             XElement xml = XElement.Load(file);
             Assert.Equal("27511", (string)xml.Element("location"));
-            Assert.Equal(csv, (string)xml.Element("csv"));
+            Assert.Null(xml.Element("csv"));
             Assert.Null(xml.Element("kladr"));
             File.Delete(file);
-            File.Delete(csv);
         }
     }
 }
