@@ -126,6 +126,7 @@ namespace Selrilio.Algorithms.XadmTools
                     catch (Exception e)
                     {
                         DialogAPI.ShowError(e);
+                        return false;
                     }
                 }
             }
