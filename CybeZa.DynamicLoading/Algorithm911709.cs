@@ -9,11 +9,6 @@ using CybeZa.Common;
 using CybeZa.Database;
 using CybeZa.AppliedForms;
 
-using TypeId = System.Int32;
-using HashtableParameters = System.String;
-using LongResult = System.Int64;
-using ShortResult = System.Int32;
-
 namespace CybeZa.DynamicLoading
 {
     /// <summary>
@@ -38,12 +33,12 @@ namespace CybeZa.DynamicLoading
         /// <summary>
         /// Выбор сборного контейнера.
         /// </summary>
-        private SelContainerForm span = null;
+        private SelContainerForm selPalletForm = null;
 
         /// <summary>
         /// Выбор типового места хранения.
         /// </summary>
-        private SelStoragePlaceForm slpn = null;
+        private SelStoragePlaceForm selStoragePlaceForm = null;
 
         #endregion
 
@@ -60,7 +55,8 @@ namespace CybeZa.DynamicLoading
 
             //инициализация строителя для формирования описателя размещения
             this.dsb = new DescriptionStringBuilder(this, true);
-            // These items make up the description given to slpn before each location dialog.
+            // These items make up the description given to selStoragePlaceForm before each location
+            // dialog.
             this.dsb.Items.Add(CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("0003d5cf"));
             this.dsb.Items.Add(CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("0003d5bf"));
             this.dsb.Items.Add(CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("0003d6d0"));
@@ -77,30 +73,30 @@ namespace CybeZa.DynamicLoading
             Cursor.Current = Cursors.WaitCursor;
 
             //извлекаем загружаемую форму выбора сборного контейнера из пула
-            this.span = (SelContainerForm)this.formPool.GetForm(FormIds.SelContainerFormId, typeof(SelContainerForm), null);
+            this.selPalletForm = (SelContainerForm)this.formPool.GetForm(FormIds.SelContainerFormId, typeof(SelContainerForm), null);
             // The algorithm's IsLocal is copied so the forms use the same mode as the Connector
             // calls below.
-            this.span.IsLocal = this.IsLocal;
-            this.span.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("00042cea");
-            this.span.SelectActionExecute += new EventHandler(span_SelectActionExecute);
+            this.selPalletForm.IsLocal = this.IsLocal;
+            this.selPalletForm.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("00042cea");
+            this.selPalletForm.SelectActionExecute += new EventHandler(selPalletForm_SelectActionExecute);
             //инициализируем поле выбора сборного контейнера актуальными данными
-            this.span.tfbtbContainer.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("0003f43b");
+            this.selPalletForm.tfbtbContainer.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("0003f43b");
             // The pallet list query embeds the same statement Execute checks, so the list shows
             // only pallets that pass that condition.
-            this.span.tfbtbContainer.SelectSQL = string.Format(SelContainerFormArguments.SQLStatement_ContainerTypeValidList, SelCountFormArguments.SQLStatement_ContainerTypeToAllowProcessing);
-            this.span.tfbtbContainer.ValidatingSQL = SelContainerFormArguments.SQLStatement_ContainerValidate;
+            this.selPalletForm.tfbtbContainer.SelectSQL = string.Format(SelContainerFormArguments.SQLStatement_ContainerTypeValidList, SelCountFormArguments.SQLStatement_ContainerTypeToAllowProcessing);
+            this.selPalletForm.tfbtbContainer.ValidatingSQL = SelContainerFormArguments.SQLStatement_ContainerValidate;
 
             //извлекаем загружаемую форму выбора типового места хранения из пула
-            this.slpn = (SelStoragePlaceForm)this.formPool.GetForm(FormIds.SelStoragePlaceFormId, typeof(SelStoragePlaceForm), null);
-            this.slpn.IsLocal = this.IsLocal;
-            this.slpn.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("00042c2d");
-            this.slpn.SelectActionExecute += new EventHandler(slpn_SelectActionExecute);
+            this.selStoragePlaceForm = (SelStoragePlaceForm)this.formPool.GetForm(FormIds.SelStoragePlaceFormId, typeof(SelStoragePlaceForm), null);
+            this.selStoragePlaceForm.IsLocal = this.IsLocal;
+            this.selStoragePlaceForm.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("00042c2d");
+            this.selStoragePlaceForm.SelectActionExecute += new EventHandler(selStoragePlaceForm_SelectActionExecute);
             //инициализируем поле выбора типового места хранения актуальными данными
-            this.slpn.tfbtbStoragePlaceId.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("0003f45a");
+            this.selStoragePlaceForm.tfbtbStoragePlaceId.Caption = CybeZa.Resources.InternalResourceManager.GetInstance().DetectResourceString("0003f45a");
             // The list and validation queries use the same barcode field, so a scanned value is
             // checked against the field the list shows.
-            this.slpn.tfbtbStoragePlaceId.SelectSQL = string.Format(SelStoragePlaceFormArguments.SQLStatement_StoragePlaceValidList, DataProcessor.StoragePlaceBarcodeFieldName);
-            this.slpn.tfbtbStoragePlaceId.ValidatingSQL = string.Format(SelStoragePlaceFormArguments.SQLStatement_StoragePlaceValidate, DataProcessor.StoragePlaceBarcodeFieldName);
+            this.selStoragePlaceForm.tfbtbStoragePlaceId.SelectSQL = string.Format(SelStoragePlaceFormArguments.SQLStatement_StoragePlaceValidList, DataProcessor.StoragePlaceBarcodeFieldName);
+            this.selStoragePlaceForm.tfbtbStoragePlaceId.ValidatingSQL = string.Format(SelStoragePlaceFormArguments.SQLStatement_StoragePlaceValidate, DataProcessor.StoragePlaceBarcodeFieldName);
 
             //ставим указатель мыши в обычный режим
             Cursor.Current = Cursors.Default;
@@ -125,8 +121,8 @@ namespace CybeZa.DynamicLoading
 
             //проверяем условия запроска алгоритма
             Cursor.Current = Cursors.WaitCursor;
-            // When this check fails, InitializeSelectControls is never called, so span and slpn
-            // stay unset and neither handler can run.
+            // When this check fails, InitializeSelectControls is never called, so selPalletForm and
+            // selStoragePlaceForm stay unset and neither handler can run.
             bool allowProcessing = Connector.CheckExecuteQuery(SelCountFormArguments.SQLStatement_ContainerTypeToAllowProcessing, queryParameters, null, this.IsLocal);
             Cursor.Current = Cursors.Default;
             // The parameter table is emptied after every call, whatever the result.
@@ -144,7 +140,7 @@ namespace CybeZa.DynamicLoading
             this.InitializeSelectControls();
 
             //показываем форму выбора паллеты
-            ((System.Windows.Forms.Form)this.span).ShowDialog();
+            this.selPalletForm.ShowDialog();
 
             //короткий путь
             return null;
@@ -153,7 +149,7 @@ namespace CybeZa.DynamicLoading
         /// <summary>
         /// Событие выбора сборного контейнера.
         /// </summary>
-        private void span_SelectActionExecute(object sender, EventArgs e)
+        private void selPalletForm_SelectActionExecute(object sender, EventArgs e)
         {
             //составляем список параметров запроса
             Hashtable queryParameters = new Hashtable();
@@ -188,24 +184,24 @@ namespace CybeZa.DynamicLoading
             resQueryTable.Clear();
 
             //формируем описатель
-            this.slpn.LongDescription = this.dsb.ToString();
+            this.selStoragePlaceForm.LongDescription = this.dsb.ToString();
             // Both descriptions get the same text built from the three items added in the
             // constructor. After the location dialog closes with OK, the pallet selection is
             // reset.
-            this.slpn.ShortDescription = this.slpn.LongDescription;
+            this.selStoragePlaceForm.ShortDescription = this.selStoragePlaceForm.LongDescription;
             
             //отображаем выбор типового места хранения
-            if (this.slpn.ShowDialog() == DialogResult.OK)
+            if (this.selStoragePlaceForm.ShowDialog() == DialogResult.OK)
             {
                 //сбрасываем сборный контейнер
-                this.span.Clear(false);
+                this.selPalletForm.Clear(false);
             }
         }
 
         /// <summary>
         /// Событие выбора типового места хранения.
         /// </summary>
-        private void slpn_SelectActionExecute(object sender, EventArgs e)
+        private void selStoragePlaceForm_SelectActionExecute(object sender, EventArgs e)
         {
             //составляем список параметров запроса
             Hashtable queryParameters = new Hashtable();
@@ -221,7 +217,7 @@ namespace CybeZa.DynamicLoading
             Hashtable resQueryTable = Connector.ExecuteStoredProcedure(Stnd_CRStoredProceduresNames.Stnd_ExecuteBarCodeAsStoragePlacePlacementQueryStoredProcedureName, AlgorithmParameters.Language, new int[] { 1 }, false, queryParameters, null, this.IsLocal);
             Cursor.Current = Cursors.Default;
             queryParameters.Clear();
-            // Same result checks as in span_SelectActionExecute.
+            // Same result checks as in selPalletForm_SelectActionExecute.
             if (!Utils.CheckHashtableValueType(resQueryTable, SpAPIResultArguments.SpIsExecuteProperty, typeof(bool)))
             {
                 if (resQueryTable != null) resQueryTable.Clear();
@@ -240,7 +236,7 @@ namespace CybeZa.DynamicLoading
             resQueryTable.Clear();
 
             //выходим из формы выбора типового места хранения с результатом OK
-            this.slpn.DialogResult = DialogResult.OK;
+            this.selStoragePlaceForm.DialogResult = DialogResult.OK;
         }
 
         #region Освобождение ресурсов
@@ -250,7 +246,7 @@ namespace CybeZa.DynamicLoading
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            // span and slpn are not disposed here; they were taken from formPool, which is
+            // selPalletForm and selStoragePlaceForm are not disposed here; they were taken from formPool, which is
             // disposed.
             if (disposing)
             {
