@@ -12,7 +12,7 @@ namespace CybeZa.DynamicLoading
 {
     public class Algorithm911710 : Algorithm911706
     {
-        private object _documentID;
+        private object _subdivisionId;
         private double _overallQuantity;
         private bool _firstDestContainerRequire;
         private Hashtable _storageArea;
@@ -64,7 +64,7 @@ namespace CybeZa.DynamicLoading
             // Asked only after a container has been accepted and its first storage-place pass
             // done; on Yes the rest of the source quantity is written as one more line into the
             // same document and the source drops to zero.
-            if (!_firstDestContainerRequire && _documentID != null)
+            if (!_firstDestContainerRequire && _subdivisionId != null)
             {
                 switch (Utils.AskQuestion("Однакова количина на ограденият ресурс може да се обработи и с едно подразделение ако е избран възел. Прави ли харва едно подразделение?"))
                 {
@@ -74,7 +74,7 @@ namespace CybeZa.DynamicLoading
                             NewOrigQuantity(0);
                         return false;
                     case DialogResult.No:
-                        _documentID = null; //ще е необходимо ново подразделение
+                        _subdivisionId = null; //ще е необходимо ново подразделение
                         break;
                     default:
                         // Cancel or any other answer stops the step without asking for a
@@ -88,13 +88,13 @@ namespace CybeZa.DynamicLoading
         protected override DialogResult AcceptDestContainer()
         {
             Cursor.Current = Cursors.WaitCursor;
-            Hashtable _sqlParam = GetSQLStatementParameters("ReuseOperation_SELECT_QUANTITY_BALANCE");
+            Hashtable sqlParams = GetSQLStatementParameters("ReuseOperation_SELECT_QUANTITY_BALANCE");
             // The balance read here becomes the upper limit of the quantity field and is also what
             // SetParameter returns for the balance key.
-            _overallQuantity = Convert.ToDouble(Connector.ExecuteQueryToObject("ReuseOperation_SELECT_QUANTITY_BALANCE", _sqlParam, null, IsLocal));
+            _overallQuantity = Convert.ToDouble(Connector.ExecuteQueryToObject("ReuseOperation_SELECT_QUANTITY_BALANCE", sqlParams, null, IsLocal));
             Cursor.Current = Cursors.Default;
-            if (_sqlParam != null)
-                _sqlParam.Clear();
+            if (sqlParams != null)
+                sqlParams.Clear();
             _SelQuantityForm.LongDescription = GetSelFormOverallDescription(_SelQuantityForm);
             _SelQuantityForm.ShortDescription = _SelQuantityForm.LongDescription;
             _SelQuantityForm.nudQuantity.DecimalPlaces = _BarcodeInfo.Precision1300;
@@ -115,7 +115,7 @@ namespace CybeZa.DynamicLoading
         private void MakeSelQuantityForm()
         {
             SelQuantityForm form = CreateForm<SelQuantityForm>("CheckNodeForm", "Decomposition_SelQuantityDesc");
-            form.SelectActionExecute += _SelDestStoragePlaceForm_Load;
+            form.SelectActionExecute += QuantityAccepted;
             _selQuantityForm = form;
         }
 
@@ -124,7 +124,7 @@ namespace CybeZa.DynamicLoading
             SelContainerForm form = CreateForm<SelContainerForm>("ContainerSearchForm", "Decomposition_DESCR_CONTAINER");
             form.ContainerIdFieldName = "ValidationMessage";
             form.ContainerTypeFieldName = "IsActive";
-            form.SelectActionExecute += _SelContainerForm_Load;
+            form.SelectActionExecute += ContainerAccepted;
             form.tfbtbContainer.Caption = "Подразделение";
             form.tfbtbContainer.Columns.Clear();
             form.tfbtbContainer.Columns.Add(
@@ -140,9 +140,9 @@ namespace CybeZa.DynamicLoading
             _selContainerForm = form;
         }
 
-        private void _SelContainerForm_Load(object sender, EventArgs e)
+        private void ContainerAccepted(object sender, EventArgs e)
         {
-            _documentID = SetParameter("ValidationMessage");
+            _subdivisionId = SetParameter("ValidationMessage");
             _firstDestContainerRequire = true;
             DialogResult resDialog = DialogResult.OK;
             // Repeats one storage-place dialog per pass until the user leaves it or the source
@@ -155,11 +155,11 @@ namespace CybeZa.DynamicLoading
                     _storageArea.Clear();
 
                 Cursor.Current = Cursors.WaitCursor;
-                Hashtable _sqlParam = GetSQLStatementParameters("BehavModule_Tube_Q_N_Cell_Collection");
-                _storageArea = Connector.ExecuteQueryToHashtable("BehavModule_Tube_Q_N_Cell_Collection", _sqlParam, null, IsLocal);
+                Hashtable sqlParams = GetSQLStatementParameters("BehavModule_Tube_Q_N_Cell_Collection");
+                _storageArea = Connector.ExecuteQueryToHashtable("BehavModule_Tube_Q_N_Cell_Collection", sqlParams, null, IsLocal);
                 Cursor.Current = Cursors.Default;
-                if (_sqlParam != null)
-                    _sqlParam.Clear();
+                if (sqlParams != null)
+                    sqlParams.Clear();
                 _SelDestStoragePlaceForm.LongDescription = GetSelFormOverallDescription(_SelDestStoragePlaceForm);
                 _SelDestStoragePlaceForm.ShortDescription = _SelDestStoragePlaceForm.LongDescription;
                 resDialog = _SelDestStoragePlaceForm.ShowDialog();
@@ -175,16 +175,16 @@ namespace CybeZa.DynamicLoading
             }
             else
             {
-                // If the first storage-place dialog was dismissed without a line, the document
+                // If the first storage-place dialog was dismissed without a line, the subdivision
                 // reference is read again from the parameters, undoing the assignment made on
                 // entry.
-                if (_firstDestContainerRequire) _documentID = SetParameter("ValidationMessage");
+                if (_firstDestContainerRequire) _subdivisionId = SetParameter("ValidationMessage");
             }
         }
 
         #region SelQuantityForm
 
-        private void _SelDestStoragePlaceForm_Load(object sender, EventArgs e)
+        private void QuantityAccepted(object sender, EventArgs e)
         {
             DialogResult resDialog = AcceptDocumentLine("Decomposition_CREATION_REASON", "Decomposition_CREATION_REASON_NAME", "Decomposition_REASON_DESCRIPTION");
             if (resDialog == DialogResult.OK)
@@ -211,7 +211,7 @@ namespace CybeZa.DynamicLoading
             }
             else if (string.Equals(sKey, "$C1025-Quantity-Overall-Confirm-Balance-Qty-ID", StringComparison.OrdinalIgnoreCase))
             {
-                value = _documentID;
+                value = _subdivisionId;
             }
             else if ((_storageArea != null) && _storageArea.Contains(key))
             {
