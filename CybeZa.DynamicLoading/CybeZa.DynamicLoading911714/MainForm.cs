@@ -14,7 +14,7 @@ namespace CybeZa.DynamicLoading911714
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.MainMenu mainMenu;
-        private CybeZa.Components.Action commandRedeemFreebooted;
+        private CybeZa.Components.Action commandClose;
         private CybeZa.Components.Action commandSendCancelRedeem;
         private CybeZa.Controls.TextBox tbManufacturer;
         private CybeZa.Controls.TextBox tbSpare;
@@ -58,9 +58,9 @@ namespace CybeZa.DynamicLoading911714
             tbManufacturer = new CybeZa.Controls.TextBox();
             tbSpare = new CybeZa.Controls.TextBox();
             tbIMEI = new CybeZa.Controls.TextBox();
-            commandRedeemFreebooted = new CybeZa.Components.Action(components);
+            commandClose = new CybeZa.Components.Action(components);
             commandSendCancelRedeem = new CybeZa.Components.Action(components);
-            MenuItem mi = new MenuItem();
+            MenuItem menuClose = new MenuItem();
             System.Windows.Forms.Label label1 = new System.Windows.Forms.Label();
             System.Windows.Forms.Label label3 = new System.Windows.Forms.Label();
             System.Windows.Forms.Label label4 = new System.Windows.Forms.Label();
@@ -77,7 +77,7 @@ namespace CybeZa.DynamicLoading911714
             // 
             // alMain
             // 
-            alMain.Actions.Add(commandRedeemFreebooted);
+            alMain.Actions.Add(commandClose);
             alMain.Actions.Add(commandSendCancelRedeem);
             // 
             // pbShowMenu
@@ -100,14 +100,14 @@ namespace CybeZa.DynamicLoading911714
             pLayout.Controls.SetChildIndex(label1, 0);
             pLayout.Controls.SetChildIndex(pLayoutTop, 0);
             // 
-            // mi
+            // menuClose
             // 
-            mi.Text = ResourceStore.k(-1631902851);
+            menuClose.Text = ResourceStore.k(-1631902851);
             // 
             // mainMenu
             // 
             mainMenu.MenuItems.Add(menuCancel);
-            mainMenu.MenuItems.Add(mi);
+            mainMenu.MenuItems.Add(menuClose);
             // 
             // label1
             // 
@@ -164,20 +164,20 @@ namespace CybeZa.DynamicLoading911714
             tbIMEI.Size = new System.Drawing.Size(220, 21);
             tbIMEI.TabIndex = 2;
             // 
-            // commandRedeemFreebooted
+            // commandClose
             // 
             actionComponent1.AddShortcutToText = false;
-            actionComponent1.Component = mi;
+            actionComponent1.Component = menuClose;
             actionComponent1.FocusControlOnShortcut = false;
             actionComponent1.Tag = null;
-            commandRedeemFreebooted.ActionComponents.Add(actionComponent1);
-            commandRedeemFreebooted.Enabled = true;
-            commandRedeemFreebooted.Id = 10;
-            commandRedeemFreebooted.Shortcut = Keys.Escape;
-            commandRedeemFreebooted.Tag = null;
-            commandRedeemFreebooted.Text = ResourceStore.k(-1631902851);
-            commandRedeemFreebooted.Visible = true;
-            commandRedeemFreebooted.Execute += CommandGetFreebooted_Execute;
+            commandClose.ActionComponents.Add(actionComponent1);
+            commandClose.Enabled = true;
+            commandClose.Id = 10;
+            commandClose.Shortcut = Keys.Escape;
+            commandClose.Tag = null;
+            commandClose.Text = ResourceStore.k(-1631902851);
+            commandClose.Visible = true;
+            commandClose.Execute += CommandClose_Execute;
             // 
             // commandSendCancelRedeem
             // 
@@ -323,7 +323,7 @@ namespace CybeZa.DynamicLoading911714
             // whether it succeeded or not.
             tbManufacturer.Focus();
         }
-        private void CommandGetFreebooted_Execute(object sender, EventArgs e)
+        private void CommandClose_Execute(object sender, EventArgs e)
         {
             Close();
         }
