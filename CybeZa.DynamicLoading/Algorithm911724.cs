@@ -23,7 +23,7 @@ namespace CybeZa.DynamicLoading
 		/// Collects the description lines shown on the current form. It is cleared and refilled
 		/// before each form is shown, and disposed with the algorithm.
 		/// </summary>
-		private readonly AppliedForms.DescriptionStringBuilder _DsbDetailErrors;
+		private readonly AppliedForms.DescriptionStringBuilder _DsbDescription;
 				
 		/// <summary>
 		/// The numbers follow the operator's path: first cell 1, next cell 2, container 3, quantity
@@ -47,7 +47,7 @@ namespace CybeZa.DynamicLoading
 		///<param name="parameters">Параметры для открытия алгоритма</param>
 		public Algorithm911724(IParameterable caller, Hashtable parameters) : base(caller, parameters)
 		{
-			_DsbDetailErrors = new AppliedForms.DescriptionStringBuilder(this, true);
+			_DsbDescription = new AppliedForms.DescriptionStringBuilder(this, true);
 		}	
 
 		#region Формы
@@ -78,19 +78,19 @@ namespace CybeZa.DynamicLoading
 		private ContainerQuantityAdapter _sp_AddToConfirmDetailAdapter;
 		private ContainerQuantityAdapter sp_AddToConfirmDetailAdapter
 		{
-			// One adapter is reused for every line. ExecOperation0 sets all four parameters again
-			// before each call.
+			// One adapter is reused for every line. AddToConfirmDetail sets all four parameters
+			// again before each call.
 			get { return Utils.GetLazyPropertyValue(ref _sp_AddToConfirmDetailAdapter); }
 		}
 		#endregion sp_AddToConfirmDetail
 
-		#region sp_ProccessDocEndWork
+		#region sp_ProcessDocEndWork
 		private DocumentFinishAdapter _sp_ProcessDocEndWorkAdapter;
-		private DocumentFinishAdapter sp_ProccessDocEndWorkAdapter
+		private DocumentFinishAdapter sp_ProcessDocEndWorkAdapter
 		{
 			get { return Utils.GetLazyPropertyValue(ref _sp_ProcessDocEndWorkAdapter); }
 		}
-		#endregion sp_ProccessDocEndWork
+		#endregion sp_ProcessDocEndWork
 		
 
 		private Core.Adapters.ContainerInfo _ContainerInfo;
@@ -137,7 +137,7 @@ namespace CybeZa.DynamicLoading
 			// Если это вызов Dispose
 			if (disposing)
 			{								
-				Utils.DisposeObject(_DsbDetailErrors);
+				Utils.DisposeObject(_DsbDescription);
 			}
 		}
 
@@ -153,11 +153,11 @@ namespace CybeZa.DynamicLoading
 			// fixed lines.
 			_SelDocForm.tfbtbDocId.ValueChanged += (_, __) =>
 			{
-				_DsbDetailErrors.Items.Clear();
-				_DsbDetailErrors.Items.Add(@"Строки к перемещению");
-				_DsbDetailErrors.Items.Add(@"Строки для подтверждения");
+				_DsbDescription.Items.Clear();
+				_DsbDescription.Items.Add(@"Строки к перемещению");
+				_DsbDescription.Items.Add(@"Строки для подтверждения");
 				
-				_SelDocForm.LongDescription = _SelDocForm.ShortDescription = _DsbDetailErrors.ToString(null);
+				_SelDocForm.LongDescription = _SelDocForm.ShortDescription = _DsbDescription.ToString(null);
 			};
 		}
 		/// <summary>
@@ -170,11 +170,11 @@ namespace CybeZa.DynamicLoading
 			if (Utils.AskYesNo(ResourceStrings.Msg381))
 			{
 				// Собираем параметры
-				sp_ProccessDocEndWorkAdapter.DocId = _did;
-				sp_ProccessDocEndWorkAdapter.UserId = DataProcessor.UserId;;
+				sp_ProcessDocEndWorkAdapter.DocId = _did;
+				sp_ProcessDocEndWorkAdapter.UserId = DataProcessor.UserId;
 
 				// Выполняем хранимую процедуру
-				var result = sp_ProccessDocEndWorkAdapter.Execute();
+				var result = sp_ProcessDocEndWorkAdapter.Execute();
 
 				// Проверяем результат и выводим сообщение				
 				return DataProcessor.HandleSimpleSpCallResult(result, true);				
@@ -280,7 +280,7 @@ namespace CybeZa.DynamicLoading
 
 		private void tfbtbQuantityExecute(object sender, EventArgs e)
 		{
-			ExecOperation0();
+			AddToConfirmDetail();
 		}
 
 		/// <summary>
@@ -288,7 +288,7 @@ namespace CybeZa.DynamicLoading
 		/// form is cleared for the next scan. On failure the quantity form stays open for
 		/// correction.
 		/// </summary>
-		private void ExecOperation0()
+		private void AddToConfirmDetail()
 		{
 			// Устанавливаем параметры для вызова хранимой процедуры
 			sp_AddToConfirmDetailAdapter.DocId = _did;
@@ -324,11 +324,11 @@ namespace CybeZa.DynamicLoading
 		private void SetupMainFormTexts(SelBaseForm newForm)
 		{
 			// Cleared first so lines from the previous step do not pile up.
-			_DsbDetailErrors.Items.Clear();
+			_DsbDescription.Items.Clear();
 			switch (_SelectFormState)
 			{
 				case SelectionStep.SelStoragePlaceNextForm:
-					_DsbDetailErrors.Items.Add(ResourceStrings.DocumentAccepted);
+					_DsbDescription.Items.Add(ResourceStrings.DocumentAccepted);
 					break;
 				case SelectionStep.SelStoragePlaceForm:
 					break;
@@ -337,7 +337,7 @@ namespace CybeZa.DynamicLoading
 				case SelectionStep.SelQuantityForm:
 					break;
 			}
-			newForm.LongDescription = newForm.ShortDescription = _DsbDetailErrors.ToString(null);
+			newForm.LongDescription = newForm.ShortDescription = _DsbDescription.ToString(null);
 		}
 
 		#region ReflectionCall
