@@ -7,7 +7,6 @@ using CybeZa.AppliedForms;
 using CybeZa.Core.Adapters;
 using CybeZa.Database.Adapters;
 using CybeZa.Controls;
-using CybeZa.DynamicLoading;
 
 namespace CybeZa.DynamicLoading
 {
@@ -16,12 +15,12 @@ namespace CybeZa.DynamicLoading
 		#region Adapters
 
 		#region SpCall
-		private DocFinishWorkAdapter _spCallCommandAdapter;
-		private SuccessStoreAdapter _spCallCommandAdapter911;
-		private RemoveFromContainerAdapter _spCallCommandAdapter2;
-		private DocFinishWorkAdapter SpCallCommandAdapter => Utils.GetLazyPropertyValue(ref _spCallCommandAdapter);
-		private SuccessStoreAdapter SpCallCommandAdapter911 => Utils.GetLazyPropertyValue(ref _spCallCommandAdapter911);
-		private RemoveFromContainerAdapter SpCallCommandAdapter2 => Utils.GetLazyPropertyValue(ref _spCallCommandAdapter2);
+		private DocFinishWorkAdapter _finishWorkAdapter;
+		private SuccessStoreAdapter _reloadAdapter;
+		private RemoveFromContainerAdapter _repackagingCheckAdapter;
+		private DocFinishWorkAdapter FinishWorkAdapter => Utils.GetLazyPropertyValue(ref _finishWorkAdapter);
+		private SuccessStoreAdapter ReloadAdapter => Utils.GetLazyPropertyValue(ref _reloadAdapter);
+		private RemoveFromContainerAdapter RepackagingCheckAdapter => Utils.GetLazyPropertyValue(ref _repackagingCheckAdapter);
 		#endregion
 
 		#endregion
@@ -79,9 +78,9 @@ namespace CybeZa.DynamicLoading
 
 		protected override SpCallCommandAdapterBase<SpCallResult> GetDocFinishWorkAdapter()
 		{
-			SpCallCommandAdapter.SetDocumentId(_did);
-			SpCallCommandAdapter.SetUserId(DataProcessor.UserId);
-			return SpCallCommandAdapter;
+			FinishWorkAdapter.SetDocumentId(_did);
+			FinishWorkAdapter.SetUserId(DataProcessor.UserId);
+			return FinishWorkAdapter;
 		}
 
 		protected override void CustomizeSelDstContainerForm()
@@ -108,24 +107,24 @@ namespace CybeZa.DynamicLoading
 		protected override void OnSrcStoragePlaceAccepted()
 		{
 			var srcPlaceInfo = new StoragePlaceInfo(_SelSrcStoragePlaceForm);
-			SpCallCommandAdapter911.SetDocumentId(_did);
-			SpCallCommandAdapter911.SetUserId(DataProcessor.UserId);
-			SpCallCommandAdapter911.SetSrcPlaceId(srcPlaceInfo.Id);
-			SpCallCommandAdapter911.SetDstContainerId(_DstContainerInfo.Id);
+			ReloadAdapter.SetDocumentId(_did);
+			ReloadAdapter.SetUserId(DataProcessor.UserId);
+			ReloadAdapter.SetSrcPlaceId(srcPlaceInfo.Id);
+			ReloadAdapter.SetDstContainerId(_DstContainerInfo.Id);
 			Cursor.Current = Cursors.WaitCursor;
 			try
 			{
-				var result = SpCallCommandAdapter911.Execute();
+				var result = ReloadAdapter.Execute();
 				// A result without parameters gives 0, which takes the branch that closes the form
 				// and clears the container.
-				var iRet = result.HasParameters
+				var resultCode = result.HasParameters
 					? Utils.ToInt32(result.Parameters["@result_buf"])
 					: 0;
 				// When the call fails, no DialogResult is set, so the place form stays open for
 				// another try.
 				if (DataProcessor.HandleSimpleSpCallResult(result, false, false))
 				{
-					if (iRet == 2)
+					if (resultCode == 2)
 						_SelSrcStoragePlaceForm.DialogResult = DialogResult.Yes;
 					else
 					{
@@ -151,28 +150,27 @@ namespace CybeZa.DynamicLoading
 				Utils.ShowErrorMessage("Укажите тару, в которую будет выполняется пересыпание/перевеска товаров!");
 				return;
 			}
-			var question = "Выполнить выбор мест хранения для пересыпания/перевески товаров?";
-			if (Utils.AskYesNo(question))
+			if (Utils.AskYesNo("Выполнить выбор мест хранения для пересыпания/перевески товаров?"))
 			{
-				SpCallCommandAdapter2.SetDocumentId(_did);
-				SpCallCommandAdapter2.SetUserId(DataProcessor.UserId);
+				RepackagingCheckAdapter.SetDocumentId(_did);
+				RepackagingCheckAdapter.SetUserId(DataProcessor.UserId);
 				// A source place of 0 together with a put-file flag of 1 asks for a check over the
 				// whole document rather than one place.
-				SpCallCommandAdapter2.SetSrcPlaceId(0);
-				SpCallCommandAdapter2.SetDstContainerId(_DstContainerInfo.Id);
-				SpCallCommandAdapter2.SetPutFileContainer(1);
-				var result = SpCallCommandAdapter2.Execute();
-				var iRet = result.HasParameters
+				RepackagingCheckAdapter.SetSrcPlaceId(0);
+				RepackagingCheckAdapter.SetDstContainerId(_DstContainerInfo.Id);
+				RepackagingCheckAdapter.SetPutFileContainer(1);
+				var result = RepackagingCheckAdapter.Execute();
+				var checkFlag = result.HasParameters
 					? Utils.ToInt32(result.Parameters["@check_flag"])
 					: 0;
 				// A zero flag, or a missing one, ends the action with no change to the form.
-				if (DataProcessor.HandleSimpleSpCallResult(result, false, false) && iRet != 0)
+				if (DataProcessor.HandleSimpleSpCallResult(result, false, false) && checkFlag != 0)
 				{
-					if (iRet != 0)
-						new Algorithm911731(null, null).Execute(iRet, _DstContainerInfo.Id);
-					var scalarAdapter = new DocumentDeleteAdapter();
-					scalarAdapter.SetDocumentId(_did);
-					var answer = scalarAdapter.Execute();
+					if (checkFlag != 0)
+						new Algorithm911731(null, null).Execute(checkFlag, _DstContainerInfo.Id);
+					var fillingCheckAdapter = new DocumentDeleteAdapter();
+					fillingCheckAdapter.SetDocumentId(_did);
+					var answer = fillingCheckAdapter.Execute();
 					// Only the value 20201 closes the container form with OK. Any other value
 					// clears the container so the user picks again.
 					if (answer == 20201)

@@ -1,6 +1,5 @@
 using CybeZa.AppliedForms;
 using CybeZa.Core;
-using CybeZa.DynamicLoading;
 using System;
 using System.Collections;
 using System.Windows.Forms;
