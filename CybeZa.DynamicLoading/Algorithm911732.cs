@@ -53,9 +53,8 @@ namespace CybeZa.DynamicLoading
         private void CreateSelStoragePlaceForm()
         {
             StoragePlaceForm form = CreateForm<StoragePlaceForm>(null);
-            // This handler is the overload without arguments, which opens the goods list, not the
-            // one that rebuilds the description.
-            form.SelectActionExecute += SelBaseForm_BeforeInit;
+            // Accepting a place opens its goods list.
+            form.SelectActionExecute += SelStoragePlaceForm_SelectActionExecute;
             // Only places whose status item name equals the literal in the query are offered for
             // selection.
             form.tfbtbStoragePlaceId.SelectSQL = string.Format("SELECT ps.{0}, ps.sc_storage_place_id, ps.storage_place_short_name from pallet_storage_places ps where getitemname('storage_places', ps.status)='Активен'", DataProcessor.StoragePlaceBarcodeFieldName);
@@ -64,11 +63,11 @@ namespace CybeZa.DynamicLoading
             // DataProcessor.WarehouseId.
             form.tfbtbStoragePlaceId.InputParameter("WarehouseId", "WarehouseId");
             // A changed value rebuilds the place description, including when the value is cleared.
-            form.tfbtbStoragePlaceId.ValueChanged += SelStoragePlaceForm_BeforeInit;
+            form.tfbtbStoragePlaceId.ValueChanged += tfbtbStoragePlaceId_ValueChanged;
             selStoragePlaceForm = form;
         }
 
-        private void SelStoragePlaceForm_BeforeInit()
+        private void ShowGoodsList()
         {
             GetGoodsListForm().ShowDialog();
         }
@@ -108,12 +107,12 @@ namespace CybeZa.DynamicLoading
             e.Parameters["StoragePlaceId"] = GetSelStoragePlaceForm().SetParameter("StoragePlaceId");
         }
 
-        private void SelBaseForm_BeforeInit(object sender, System.EventArgs e)
+        private void SelStoragePlaceForm_SelectActionExecute(object sender, System.EventArgs e)
         {
-            SelStoragePlaceForm_BeforeInit();
+            ShowGoodsList();
         }
 
-        private void SelStoragePlaceForm_BeforeInit(object sender, System.EventArgs e)
+        private void tfbtbStoragePlaceId_ValueChanged(object sender, System.EventArgs e)
         {
             if (selStoragePlaceForm.tfbtbStoragePlaceId.Value != null)
             {
@@ -127,9 +126,8 @@ namespace CybeZa.DynamicLoading
                 descriptionStringBuilder.Items.Add("Открытые: " + selStoragePlaceForm.SetParameter("CountPlaceOpen"));
 
                 descriptionStringBuilder.Items.Add("Не доступные: " + selStoragePlaceForm.SetParameter("CountPlaceBusy"));
-                string description = descriptionStringBuilder.ToString();
                 // Both descriptions get the same text.
-                selStoragePlaceForm.ShortDescription = selStoragePlaceForm.LongDescription = description;
+                selStoragePlaceForm.ShortDescription = selStoragePlaceForm.LongDescription = descriptionStringBuilder.ToString();
             }
             else
             {

@@ -59,19 +59,18 @@ namespace CybeZa.DynamicLoading911732
             // controls.
             pLayout.Controls.SetChildIndex(panel1, 0);
 
-            Panel panel1_2 = new Panel
+            Panel panel2 = new Panel
             {
                 Dock = DockStyle.Fill
             };
 
-            panel1.Controls.Add(panel1_2);
+            panel1.Controls.Add(panel2);
 
-            TextView textView = new TextView
+            textView = new TextView
             {
                 Dock = DockStyle.Fill
             };
-            this.textView = textView;
-            panel1_2.Controls.Add(this.textView);
+            panel2.Controls.Add(textView);
 
             Splitter splitter = new Splitter
             {
