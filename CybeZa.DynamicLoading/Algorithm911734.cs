@@ -19,23 +19,23 @@ namespace CybeZa.DynamicLoading {
 
 		#region Служебные поля и методы
 		readonly DescriptionStringBuilder 	_dsb;
-		SelectionStep						_selectingActionId;
-		SelContainerForm					__selContainerForm;
-		SelStoragePlaceForm					__selStoragePlaceForm;
+		SelectionStep						_selectionStep;
+		SelContainerForm					_selContainerForm;
+		SelStoragePlaceForm					_selStoragePlaceForm;
 
-		DocumentInfo 						DocInfo;
-		ContainerInfo 						ContainerInfo;
-		StoragePlaceInfo 					StoragePlaceInfo;
-		ContainerCommandAdapter				__addDocToPlaceDbCommandAdapter;
-		StoragePlaceCommandAdapter			__addDocToPlaceDbCommandAdapter_GetStoragePlaceId;
+		DocumentInfo 						_docInfo;
+		ContainerInfo 						_containerInfo;
+		StoragePlaceInfo 					_storagePlaceInfo;
+		ContainerCommandAdapter				_addDocToPlaceAdapter;
+		StoragePlaceCommandAdapter			_addDocToPlaceGetStorageIdAdapter;
 
 		/// <summary>
 		/// Each info object is created on first use and then reused, so it stays bound to the same
 		/// form.
 		/// </summary>
-		DocumentInfo ___DocInfo => DocInfo ?? (DocInfo = new DocumentInfo(_SelDocForm));
-		ContainerInfo ___ContainerInfo => ContainerInfo ?? (ContainerInfo = new ContainerInfo(_SelContainerForm));
-		StoragePlaceInfo ___StoragePlaceInfo => StoragePlaceInfo ?? (StoragePlaceInfo = new StoragePlaceInfo(_SelStoragePlaceForm));
+		DocumentInfo DocInfo => _docInfo ?? (_docInfo = new DocumentInfo(_SelDocForm));
+		ContainerInfo ContainerInfo => _containerInfo ?? (_containerInfo = new ContainerInfo(_SelContainerForm));
+		StoragePlaceInfo StoragePlaceInfo => _storagePlaceInfo ?? (_storagePlaceInfo = new StoragePlaceInfo(_SelStoragePlaceForm));
 		#endregion
 
 		#region Конструктор и прочие методы
@@ -49,22 +49,22 @@ namespace CybeZa.DynamicLoading {
 		/// The form is created once, on first access. Its handler is attached here, so it is
 		/// subscribed only once.
 		/// </summary>
-		SelContainerForm _SelContainerForm => Utils.GetLazyPropertyValue(ref __selContainerForm, selContainerFormAction);
-		void selContainerFormAction() {
+		SelContainerForm _SelContainerForm => Utils.GetLazyPropertyValue(ref _selContainerForm, InitSelContainerForm);
+		void InitSelContainerForm() {
 			var selContainerForm = CreateForm<SelContainerForm>(null);
 			selContainerForm.SelectActionExecute += selContainerForm_SelectActionExecute;
 
-			__selContainerForm = selContainerForm;		// Передача объекта в закрытое поле
+			_selContainerForm = selContainerForm;		// Передача объекта в закрытое поле
 		}
 
 		void selContainerForm_SelectActionExecute() {
 			// The adapter is shared between selections, so every parameter is set again before
 			// each run.
-			var dbCmd = ___AddDocToPlaceDbCommandAdapter;
-			dbCmd.SetSectionId(___DocInfo.GetSectionId());
-			dbCmd.SetWarehouseId(___DocInfo.GetSlotId());
+			var dbCmd = AddDocToPlaceAdapter;
+			dbCmd.SetSectionId(DocInfo.GetSectionId());
+			dbCmd.SetWarehouseId(DocInfo.GetWarehouseId());
 			dbCmd.SetDocId(_did);
-			dbCmd.SetContainerId(___ContainerInfo.Id);
+			dbCmd.SetContainerId(ContainerInfo.Id);
 			dbCmd.SetUserId(DataProcessor.UserId);
 
 			var dbCmdResult = dbCmd.Execute();
@@ -72,48 +72,48 @@ namespace CybeZa.DynamicLoading {
 			// form is cleared only when that dialog returns OK, so a cancelled placement keeps the
 			// container choice.
 			if(DataProcessor.HandleSimpleSpCallResult(dbCmdResult, false, false))
-				if(OpenSelStoragePlaceForm(_SelStoragePlaceForm, SelectionStep.StoragePlace) == DialogResult.OK)
+				if(OpenSelForm(_SelStoragePlaceForm, SelectionStep.StoragePlace) == DialogResult.OK)
 					_SelContainerForm.Clear(false);
 		}
 
-		SelStoragePlaceForm _SelStoragePlaceForm => Utils.GetLazyPropertyValue(ref __selStoragePlaceForm, selStoragePlaceFormAction);
-		void selStoragePlaceFormAction() {
+		SelStoragePlaceForm _SelStoragePlaceForm => Utils.GetLazyPropertyValue(ref _selStoragePlaceForm, InitSelStoragePlaceForm);
+		void InitSelStoragePlaceForm() {
 			var selStoragePlaceForm = CreateForm<SelStoragePlaceForm>("");
 			selStoragePlaceForm.SelectActionExecute += selStoragePlaceForm_SelectActionExecute;
 
-			__selStoragePlaceForm = selStoragePlaceForm;
+			_selStoragePlaceForm = selStoragePlaceForm;
 		}
 
 		void selStoragePlaceForm_SelectActionExecute() {
-			var dbCmd = ___AddDocToPlaceDbCommandAdapter_GetStoragePlaceId;
-			dbCmd.SetStoragePlaceId(___StoragePlaceInfo.Id);
-			dbCmd.SetContainerId(___ContainerInfo.Id);
+			var dbCmd = AddDocToPlaceGetStorageIdAdapter;
+			dbCmd.SetStoragePlaceId(StoragePlaceInfo.Id);
+			dbCmd.SetContainerId(ContainerInfo.Id);
 			dbCmd.SetDocId(_did);
 			dbCmd.SetUserId(DataProcessor.UserId);
 
 			var dbCmdResult = dbCmd.Execute();
 			// On success, setting DialogResult closes the modal dialog, and ShowDialog in
-			// OpenSelStoragePlaceForm returns OK.
+			// OpenSelForm returns OK.
 			if(DataProcessor.HandleSimpleSpCallResult(dbCmdResult, false, false))
 				_SelStoragePlaceForm.DialogResult = DialogResult.OK; 					// Автоматическое закрытие формы
 		}
 
 		/// <summary>
-		/// Отображение возможностей заданного режима диалога на форме <paramref name="actionId"/> и ее отображение для получателя
+		/// Отображение возможностей заданного режима диалога на форме <paramref name="step"/> и ее отображение для получателя
 		/// </summary>
-		DialogResult OpenSelStoragePlaceForm(SelBaseForm form, SelectionStep actionId) {
+		DialogResult OpenSelForm(SelBaseForm form, SelectionStep step) {
 			// The step must be stored before the description is built, because the switch reads
 			// this field and not the argument.
-			_selectingActionId = actionId;
-			SetSelStoragePlaceFormDescription(form); 		// Установка заголовков формы
+			_selectionStep = step;
+			SetSelFormDescription(form); 		// Установка заголовков формы
 			return form.ShowDialog();
 		}
 
-		void SetSelStoragePlaceFormDescription(SelBaseForm form) {
+		void SetSelFormDescription(SelBaseForm form) {
 			// The builder is shared with the document form handler, so old hints are cleared
 			// first.
 			_dsb.Items		.Clear();
-			switch(_selectingActionId) {
+			switch(_selectionStep) {
 				case SelectionStep.Container:
 					_dsb.Items	.Add(Resources2.OperationMovedInSecondPlace());
 					_dsb.Items	.Add(Resources2.OperationMoved());
@@ -132,18 +132,18 @@ namespace CybeZa.DynamicLoading {
 		#endregion
 
 		#region Методы DBCмд-адапторов
-		private ContainerCommandAdapter ___AddDocToPlaceDbCommandAdapter =>
-			Utils.GetLazyPropertyValue(ref __addDocToPlaceDbCommandAdapter);
+		private ContainerCommandAdapter AddDocToPlaceAdapter =>
+			Utils.GetLazyPropertyValue(ref _addDocToPlaceAdapter);
 
-		private StoragePlaceCommandAdapter ___AddDocToPlaceDbCommandAdapter_GetStoragePlaceId =>
-			Utils.GetLazyPropertyValue(ref __addDocToPlaceDbCommandAdapter_GetStoragePlaceId);
+		private StoragePlaceCommandAdapter AddDocToPlaceGetStorageIdAdapter =>
+			Utils.GetLazyPropertyValue(ref _addDocToPlaceGetStorageIdAdapter);
 		#endregion
 
 
 		public override object Execute() {
 			// Later steps are started from the form events, so the result of this dialog is not
 			// used.
-			OpenSelStoragePlaceForm(_SelDocForm, SelectionStep.Document);
+			OpenSelForm(_SelDocForm, SelectionStep.Document);
 			return null;
 		}
 
@@ -163,13 +163,13 @@ namespace CybeZa.DynamicLoading {
 			tfbc.Columns.Clear();
 			tfbc.Columns.Add(new ColumnInfo { MappingName = "DID", 			Width = 100, HeaderText = "Ид" } );
 			tfbc.Columns.Add(new ColumnInfo { MappingName = "DOCNUMBER", 	Width = 100, HeaderText = "Номер" } );
-			_SelDocForm.tfbtbDocId.ValueChanged += selDocForm_LongShortDescription_TextChanged;
+			_SelDocForm.tfbtbDocId.ValueChanged += tfbtbDocId_ValueChanged;
 		}
 		protected override void OnDocumentAccepted() {
 			// The container dialog opens only after base acceptance and DocStartWork have run.
 			base.OnDocumentAccepted();
 			DocStartWork();
-			OpenSelStoragePlaceForm(_SelContainerForm, SelectionStep.Container);
+			OpenSelForm(_SelContainerForm, SelectionStep.Container);
 		}
 
 		#region Методы обработки ивентов от форм
@@ -190,9 +190,9 @@ namespace CybeZa.DynamicLoading {
 			return _FormPool.SetParameter(skey);
 		}
 
-		void selDocForm_LongShortDescription_TextChanged(object s, EventArgs e) {
+		void tfbtbDocId_ValueChanged(object s, EventArgs e) {
 			// A status of 0 removes the hints from the document form.
-			if(___DocInfo.GetStatus() == 0) {
+			if(DocInfo.GetStatus() == 0) {
 				_SelDocForm.LongDescription = _SelDocForm.ShortDescription = null;
 				return;
 			}
