@@ -30,7 +30,7 @@ namespace CybeZa.DynamicLoading911734.Adapters {
 		/// </summary>
 		internal string GetDescription()			=> 					GetParameterValue<string>(documentNumber, string.Empty);
 		internal int 	GetSectionId()				=> 					GetParameterValue<int   >(documentStatus);
-		internal int 	GetWarehouseId()					=> 					GetParameterValue<int   >(documentWarehouse);
+		internal int 	GetWarehouseId()			=> 					GetParameterValue<int   >(documentWarehouse);
 		#endregion
 	}
 }
