@@ -10,10 +10,8 @@ namespace CybeZa.DynamicLoading {
         }
 
         public override object Execute() {
-            CybeZa.Core.Form ownerForm = null;
-            System.Collections.Hashtable formParameters = null;
             // Passing this lets the form query parameters back through SetParameter.
-            storagePlaceForm = new CybeZa.AppliedForms.SelStoragePlaceForm(ownerForm, this, formParameters);
+            storagePlaceForm = new CybeZa.AppliedForms.SelStoragePlaceForm(null, this, null);
             storagePlaceForm.IsLocal = this.IsLocal;
             storagePlaceForm.SelectActionExecute += new System.EventHandler(OnSelectActionExecute);
             // Modal, so Execute returns null only after the dialog closes.

@@ -30,7 +30,7 @@ namespace CybeZa.DynamicLoading
             ht.Add("VALIDATINGSQL", @"SELECT did, did4, dcode FROM doc WHERE did = @control_value AND dstate + 0 = 20002 AND dconcept + 0 = 6802 AND COALESCE(did4, 0) <> 0");
             ht.Add("STARTSTOREDPROCEDURE", "TSD_A_6802_BEFORE_EXPORT");
             
-            using (ImportDocForm f = new ImportDocForm((CybeZa.Core.Form)null, (IParameterable)null, ht))
+            using (ImportDocForm f = new ImportDocForm(null, null, ht))
             {
                 f.ShowDialog();
             }
