@@ -89,7 +89,7 @@ namespace Selrilio.Algorithms.XadmTools
                             current++;
                             if (current % step == 0)
                             {
-                                double x = (double)current;
+                                double x = current;
                                 x = x / cnt;
                                 // Maps the saved share into the 10..100 range, since 10 was
                                 // already reached after collecting: 900 of 1800 rows gives 10 +
