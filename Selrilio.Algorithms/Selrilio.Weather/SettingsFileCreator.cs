@@ -79,8 +79,7 @@ namespace Selrilio.Weather {
             using (OpenFileDialog dialog = new OpenFileDialog()) {
                 dialog.Filter = "Файлы CSV (*.csv)|*.csv";
                 if (dialog.ShowDialog(this) == DialogResult.OK) {
-                    string fileName = dialog.FileName;
-                    editCsvPath.Text = fileName;
+                    editCsvPath.Text = dialog.FileName;
                 }
             }
          
@@ -153,10 +152,10 @@ namespace Selrilio.Weather {
         private void FormFileCreator_Load(object sender, EventArgs e) {
             try {
                 // Проверяем, что есть справочник "Источники информации о погоде"
-                object dummy = DbAPI.GetConnection().ExecuteScalar("select LID from LIB where LID=31500");
+                object libId = DbAPI.GetConnection().ExecuteScalar("select LID from LIB where LID=31500");
                 // When the weather-source directory is missing, the button is disabled and the
                 // error stays set, so saving is refused for as long as the form is open.
-                if (DbAPI.IsNull(dummy)) {
+                if (DbAPI.IsNull(libId)) {
                     btnMeteoSvc.Enabled = false;
                     errorProvider.SetError(btnMeteoSvc, "Не найден справочник 'Источники информации о погоде'");
                 }
@@ -207,11 +206,11 @@ namespace Selrilio.Weather {
                 System.Data.DataRow dataRow = LibAPI.Select(this, 5000L) as System.Data.DataRow;
                 if (dataRow != null) {
                     long id = Cast.ToInt64(dataRow["LID"]);
-                    long tipId = Cast.ToInt64(dataRow["LID1"]);
+                    long typeId = Cast.ToInt64(dataRow["LID1"]);
                     // Localities whose type id falls in 5101..5106 are rejected, except 5102,
                     // which passes; the selection is then cleared so no code from an earlier pick
                     // is kept.
-                    if (tipId >= 5101 && tipId <= 5106 && tipId != 5102) {
+                    if (typeId >= 5101 && typeId <= 5106 && typeId != 5102) {
                         string typeName = Cast.ToString(dataRow["LNAME_2"]);
                         errorProvider.SetError(btnGeolocation, typeName + ":  неподходящий тип геопонятия");
                         ResetGeolocation();
@@ -225,8 +224,7 @@ namespace Selrilio.Weather {
                     // the chosen locality, so it depends on the source picked first. With no
                     // matching row, or an empty text, the choice is refused.
                     object cityCode = connection.ExecuteScalar(sql, new Parameter("@IDM", btnMeteoSvc.Tag), new Parameter("@IDG", id));
-                    string st = cityCode as string;
-                    if (string.IsNullOrEmpty(st)) {
+                    if (string.IsNullOrEmpty(cityCode as string)) {
                         errorProvider.SetError(btnGeolocation, "Для выбранного геопонятия не указан населенного пункта");
                         ResetGeolocation();
                         return;
