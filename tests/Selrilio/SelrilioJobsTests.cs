@@ -1,4 +1,4 @@
-// The platform jobs of parts 010 and 017, started as the host starts them, on a fresh base.
+// The platform jobs (XadmTools and Weather), started as the host starts them, on a fresh base.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -5,7 +5,7 @@ using CybeZa.AppliedForms;
 using Xunit;
 
 /// <summary>911710: decomposition of a source container into subdivisions (on its base 911706).</summary>
-public class Issue6Tests : ServerTest
+public class DecompositionTests : ServerTest
 {
     private const string ReuseQuestion = "едно подразделение";
 

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using CybeZa.AppliedForms;
 using Xunit;
 
-public class Issue4Tests : ServerTest
+public class MovingReceivingAndReferenceFileTests : ServerTest
 {
     static string[] Lines(string sql)
     {

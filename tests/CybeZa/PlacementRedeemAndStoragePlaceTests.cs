@@ -8,7 +8,7 @@ using CybeZa.DynamicLoading911714;
 using CybeZa.DynamicLoading911732;
 using Xunit;
 
-public class Issue3Tests : ServerTest
+public class PlacementRedeemAndStoragePlaceTests : ServerTest
 {
     static string[] Lines(string sql)
     {

@@ -2,7 +2,7 @@ using System.Linq;
 using CybeZa.AppliedForms;
 using Xunit;
 
-public class FoundationTests : ServerTest
+public class PickerAndInventoryTests : ServerTest
 {
     [Fact]
     public void StoragePlacePicker_ShowsTheGoodsOfAPlace_AndRefusesAnUnknownOne()

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using CybeZa.AppliedForms;
 using Xunit;
 
-public class Issue5Tests : ServerTest
+public class FullRepairTests : ServerTest
 {
     // The destination container form of 911730: the container form with the two buttons.
     static bool IsDst(Form f) { return f is SelContainerForm && f.Controls.OfType<Panel>().Any(p => p.Controls.OfType<Button>().Any()); }
